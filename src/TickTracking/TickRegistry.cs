@@ -1,0 +1,121 @@
+namespace TickTracking
+{
+    using System;
+    using System.Collections.Generic;
+    using Vellanex.Lib.Delivery.HTTP.Client;
+    using Vellanex.EvleLin;
+    using TickState;
+    using System.Runtime.CompilerServices;
+
+    internal class TickRegistry
+    {
+        /// <summary>
+        /// Static and unsynchronized, so all callers share one map and must not call in from
+        /// several threads at once.
+        /// </summary>
+        private static Dictionary<string, TickTracker> trackers = new Dictionary<string, TickTracker>();
+
+        private static DateTime lastRecordedTime = DateTime.MinValue;
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private static TickTracker FindTracker(string symbol)
+        {
+            if (trackers.ContainsKey(symbol))
+            {
+                return trackers[symbol];
+            }
+
+            return null;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static void RecordTick(string symbol, long orderNumber, DateTime timestamp)
+        {
+            // The time check spans all symbols: a tick older than the latest one recorded for any
+            // symbol is dropped.
+            if (timestamp < lastRecordedTime)
+            {
+                return;
+            }
+
+            lastRecordedTime = timestamp;
+
+            Vellanex.Lib.Delivery.HTTP.Client.HTTPClient.Tick tick = (new Vellanex.Lib.Delivery.HTTP.Client.HTTPClient.Tick());
+            tick.Stock = symbol;
+            // Convert.ToUInt32 throws OverflowException for negative values or values above
+            // uint.MaxValue.
+            tick.OrderNumber = Convert.ToUInt32(orderNumber);
+            tick.Timestamp = timestamp;
+            tick.Status = " ";
+
+            // Each call replaces the symbol's tracker with a fresh one, so earlier state for that
+            // symbol is discarded.
+            TickTracker S = new TickTracker();
+            S.UpdateTick(tick);
+
+            if (trackers.ContainsKey(symbol))
+            {
+                trackers[symbol] = S;
+            }
+            else
+            {
+                trackers.Add(symbol, S);
+            }
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static void ResetSymbol(string symbol)
+        {
+            TickTracker S = FindTracker(symbol);
+
+            if (S != null)
+            {
+                S.ResetBoundary();
+            }
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static TickCheck CheckTick(HTTPClient.Tick tick)
+        {
+            TickTracker checkStock = FindTracker(tick.Stock);
+
+            if (checkStock == null)
+            {
+                TickTracker s = new TickTracker();
+
+                s.UpdateTick(tick);
+
+                // The first tick of an unknown symbol is always accepted and starts its tracker.
+                trackers.Add(tick.Stock, s);
+
+                return TickCheck.Put;
+            }
+            else
+            {
+                // A repeated or lower order number is discarded only when it falls on the same
+                // local day as the last tick; on a new day the numbering may restart, so it is
+                // kept.
+                if (tick.OrderNumber <= checkStock.LastTick().OrderNumber)
+                {
+                    DateTime oldServerDateTime = HyperServer.GetLocalDate(checkStock.LastTick().Timestamp);
+
+                    if (oldServerDateTime.Day == HyperServer.GetLocalDate(tick.Timestamp).Day)
+                    {
+                        return TickCheck.Discard;
+                    }
+                }
+
+                checkStock.UpdateTick(tick);
+
+                if (checkStock.IsStale())
+                {
+                    // Accepted, but flagged because the minute boundary has not moved for over
+                    // 64935 ms.
+                    return TickCheck.Loose;
+                }
+          
+                return TickCheck.Put;
+            }
+        }
+    }
+}
