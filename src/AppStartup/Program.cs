@@ -53,6 +53,7 @@ namespace AppStartup
                 FormPrincipal mainForm = new FormPrincipal();
 
                 WebProxy proxy = Configuracoes.GetWebProxy();
+                if (proxy != null) WebRequest.DefaultWebProxy = proxy;
 
                 FormLogin login = new FormLogin();
 

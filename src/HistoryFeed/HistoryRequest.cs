@@ -86,7 +86,7 @@ namespace HistoryFeed
                         DateTime SubData = (package.Bars.Count > 0) ? DateTime.FromOADate(package.Bars[t].Date.ToOADate()) : DateTime.MinValue;
 
                         
-                        WSDataSet.SimbolosRow dr = SymbolCatalog.SymbolStore.Symbols.FindByAtivo(Ativo);
+                        WSDataSet.SimbolosRow dr = SymbolCatalog.SymbolStore.Simbolos.FindByAtivo(Ativo);
                         bool index = (dr != null && dr.Mercado.ToUpper().Contains("NDICE"));
                         // Financial volume is used only for indices and only when the setting is
                         // "vft" in any case.
@@ -188,7 +188,7 @@ namespace HistoryFeed
             {
                 // Doubling single quotes escapes them in the DataTable filter expression; a null
                 // Symbol is searched as empty.
-                DataRow[] feedData = SymbolCatalog.SymbolStore.FeedSymbols.Select("Ativo='" + (Symbol ?? "").Replace("'", "''") + "'");
+                DataRow[] feedData = SymbolCatalog.SymbolStore.Simbolos.Select("Ativo='" + (Symbol ?? "").Replace("'", "''") + "'");
                 Boolean feedFound = (feedData != null && feedData.Length > 0);
 
                 BarLoading.BarLoader queryingTWS = new BarLoading.BarLoader();

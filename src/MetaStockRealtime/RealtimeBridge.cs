@@ -7,7 +7,7 @@ using System.Net;
 using System.Windows.Forms;
 using Vellanex.EvleLin;
 using Vellanex.EvleLin.Log;
-using Vellanex.EvleLin.WSDataSet;
+using static Vellanex.EvleLin.WSDataSet;
 using Vellanex.Lib.Delivery.HTTP.Client;
 using BridgeHosting;
 using Vellanex.EvleLin.LoginState;
@@ -463,7 +463,7 @@ namespace MetaStockRealtime
 		/// </summary>
 		public static uint ComputeVolume(string symbol, long quantity, decimal financialVolume)
 		{
-			SimbolosRow ativo = SymbolStore.SymbolTable.FindByAtivo(symbol);
+			SimbolosRow ativo = SymbolStore.Simbolos.FindByAtivo(symbol);
 			return RealtimeBridge.ScaleVolume(ativo, quantity, financialVolume);
 		}
 

@@ -74,8 +74,8 @@ namespace Vellanex.EvleLin
             if (ddeServer == null)
             {
                 ddeServer = new DDE.Server.TZDdeServer("TZMS", new tzDDE.Proof.DdeContext(sync));
-                ddeServer.OnRequestData += new DDE.Server.RequestData(ddeServer_OnRequestData);
-                ddeServer.OnTopicConnect += new DDE.Server.TopicConnect(ddeServer_OnTopicConnect);
+                ddeServer.OnRequestData += new DDE.Server.TZDdeServer.RequestData(ddeServer_OnRequestData);
+                ddeServer.OnTopicConnect += new DDE.Server.TZDdeServer.TopicConnect(ddeServer_OnTopicConnect);
             }
             return ddeServer;
         }
@@ -448,7 +448,7 @@ namespace Vellanex.EvleLin
 
                     if (faltando)
                     {
-                        to.Items.Insert(i - 1, new global::Vellanex.Lib.Delivery.HTTP.Client.HTTPClient.MinibookItem());
+                        to.Items.Insert(i - 1, new global::Vellanex.Lib.Delivery.HTTP.Client.HTTPClient.MinibookItem() { order = i });
                     }
                 }
             }

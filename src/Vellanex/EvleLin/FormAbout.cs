@@ -112,7 +112,7 @@ namespace Vellanex.EvleLin
             //
             // pictureBox2
             //
-            pictureBox2.Image = Resources.f;
+            pictureBox2.Image = Resources.FrameImage;
             pictureBox2.Location = new Point(1, -1);
             pictureBox2.Name = "pictureBox2";
             pictureBox2.Size = new Size(192, 375);
@@ -156,7 +156,7 @@ namespace Vellanex.EvleLin
             //
             AutoScaleDimensions = new SizeF(6F, 13F);
             AutoScaleMode = AutoScaleMode.Font;
-            BackgroundImage = Resources.bkgrn_1;
+            BackgroundImage = Resources.BackgroundImage;
             ClientSize = new Size(476, 389);
             Controls.Add(btnFechar);
             Controls.Add(pictureBox4);

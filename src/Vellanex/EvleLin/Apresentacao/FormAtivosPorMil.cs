@@ -44,7 +44,7 @@ namespace Vellanex.EvleLin.Apresentacao
             var frmAtivosPorMil = new FormAtivosPorMil();
             // Copies the shared symbol table into this form's own dataset; the binding source's
             // "PorMil=1" filter, sorted by Ativo, then shows only the flagged symbols.
-            frmAtivosPorMil.WsDataSet.Simbolos.Merge((DataTable)SymbolCatalog.SymbolStore.SymbolTable);
+            frmAtivosPorMil.WsDataSet.Simbolos.Merge((DataTable)SymbolCatalog.SymbolStore.Simbolos);
             frmAtivosPorMil.Show();
         }
 
@@ -105,7 +105,6 @@ namespace Vellanex.EvleLin.Apresentacao
             simbolosBindingSource.DataMember = "Simbolos";
             simbolosBindingSource.DataSource = WsDataSet;
             simbolosBindingSource.Filter = "PorMil=1";
-            simbolosBindingSource.Sort = "Ativo";
             //
             // kryptonPanel1
             //
@@ -238,6 +237,7 @@ namespace Vellanex.EvleLin.Apresentacao
             Text = "Relação de ativos com volume dividido por mil";
             ((ISupportInitialize)WsDataSet).EndInit();
             ((ISupportInitialize)simbolosBindingSource).EndInit();
+            simbolosBindingSource.Sort = "Ativo"; // after EndInit: Mono refuses a sort before the list is bound
             ((ISupportInitialize)kryptonPanel1).EndInit();
             kryptonPanel1.ResumeLayout(false);
             kryptonPanel1.PerformLayout();

@@ -55,7 +55,7 @@ namespace Vellanex.EvleLin.Apresentacao
             this.nomeDataGridViewTextBoxColumn = new System.Windows.Forms.DataGridViewTextBoxColumn();
             this.bolsaDataGridViewTextBoxColumn = new System.Windows.Forms.DataGridViewTextBoxColumn();
             this.SimbolosBindingSource = new System.Windows.Forms.BindingSource(this.components);
-            this.wSDataSet = new Vellanex.EvleLin.Apresentacao.WSDataSet();
+            this.wSDataSet = new Vellanex.EvleLin.WSDataSet();
             ((System.ComponentModel.ISupportInitialize)(this.kryptonPanel)).BeginInit();
             this.kryptonPanel.SuspendLayout();
             ((System.ComponentModel.ISupportInitialize)(this.MiniGrid)).BeginInit();
@@ -303,7 +303,6 @@ namespace Vellanex.EvleLin.Apresentacao
             this.SimbolosBindingSource.DataMember = "Simbolos";
             this.SimbolosBindingSource.DataSource = this.wSDataSet;
             this.SimbolosBindingSource.Filter = "PorMil=1";
-            this.SimbolosBindingSource.Sort = "Ativo";
             // 
             // wSDataSet
             // 
@@ -327,6 +326,7 @@ namespace Vellanex.EvleLin.Apresentacao
             ((System.ComponentModel.ISupportInitialize)(this.SimbolsGrid)).EndInit();
             ((System.ComponentModel.ISupportInitialize)(this.SimbolosBindingSource)).EndInit();
             ((System.ComponentModel.ISupportInitialize)(this.wSDataSet)).EndInit();
+            this.SimbolosBindingSource.Sort = "Ativo"; // after EndInit: Mono refuses a sort before the list is bound
             this.ResumeLayout(false);
 
         }
