@@ -102,9 +102,14 @@ namespace EvleLin.Tests
                     using (FormDDESetup setup = new FormDDESetup(baseDir))
                     {
                         setup.Show();
-                        setup.Links.Rows.Add("xpto3", "ultimo", "COTACAO", "BOLSA", "X.ULT");
-                        setup.Links.Rows.Add("XPTO3", "Hora", "COTACAO", "BOLSA", "X.HOR");
-                        setup.Links.Rows.Add("XPTO3", "Negocios", "COTACAO", "BOLSA", "X.NEG");
+                        foreach (string campo in new[] { "Ultimo", "Hora", "Negocios" })
+                        {
+                            setup.Campo.SelectedItem = campo;
+                            string[] v = { "xpto3", "COTACAO", "BOLSA", "X." + campo.Substring(0, 3).ToUpper() };
+                            for (int i = 0; i < 4; i++)
+                                setup.Caixas[i].Text = v[i];
+                            setup.Adicionar.PerformClick();
+                        }
                         setup.Salvar.PerformClick();
                     }
                     client.RestartListening();

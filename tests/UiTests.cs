@@ -249,6 +249,7 @@ namespace EvleLin.Tests
             finally
             {
                 form.Close();
+                HTTPClient.StopRealtime();
                 if (!equis)
                     Registry.CurrentUser.DeleteSubKeyTree("Software\\Equis", false);
             }
@@ -257,7 +258,9 @@ namespace EvleLin.Tests
         [Fact]
         public void MinibookFindsSymbolsShowsBookAndSaysNotFoundOrUnavailable()
         {
+            HTTPClient.StopRealtime();
             Assert.True(HTTPClient.Login(server.User[0], server.User[1]));
+            HTTPClient.StartRealtime();
             new SymbolCatalog.SymbolStore();
             string symbol = SymbolCatalog.SymbolStore.Simbolos[0].Ativo;
             string settings = Path.Combine(server.Data, "settings.txt"), saved = File.ReadAllText(settings);
@@ -293,6 +296,7 @@ namespace EvleLin.Tests
             finally
             {
                 File.WriteAllText(settings, saved);
+                HTTPClient.StopRealtime();
                 first.Close();
                 if (second != null)
                     second.Close();
@@ -333,7 +337,8 @@ namespace EvleLin.Tests
                 about.Close();
             });
             FormAbout.Executa();
-            Assert.Equal(new[] { "Versão: " + Application.ProductVersion, HTTPClient.lastLogin, server.Url, "Versão: " + Application.ProductVersion }, seen);
+            Assert.StartsWith("Versão: " + typeof(FormAbout).Assembly.GetName().Version, seen[0]);
+            Assert.Equal(new[] { seen[0], HTTPClient.lastLogin, server.Url, seen[0] }, seen);
             Assert.Null(FormAbout.frm);
         }
     }

@@ -51,7 +51,7 @@ namespace EvleLin.Tests
         [Fact]
         public void SameVersionShowsNothing()
         {
-            Assert.Null(Check(Application.ProductVersion.Split('+')[0], true));
+            Assert.Null(Check(typeof(Checker).Assembly.GetName().Version.ToString(), true));
         }
 
         [Fact]

@@ -42,27 +42,34 @@ namespace Vellanex.EvleLin
             bridge.Advisor = new DDEAdvisor(this);
             bridge.Advisor.OnTopicConnected += topic => StatusManager.Instance.RegisterLine(Grupo.Log, Modulo.DDEManager, "Tópico DDE conectado: " + topic);
             bridge.ChartUpdateRequested += OnChartUpdate;
-            bridge.StatusChanged += (s, a) => BeginInvoke((MethodInvoker)(() => TaskbarPopup.ShowPopup("Credencial inválida", "EvleLin - ", "O servidor recusou usuário e senha.", false, 5)));
+            bridge.StatusChanged += (s, a) => Post(() => TaskbarPopup.ShowPopup("Login", "EvleLin - ", "Credencial inválida: o servidor recusou usuário e senha.", false, 5));
             foreach (PaletteItem item in comboTema.Items)
                 if (item.GetPaletteMode() == manager.GlobalPaletteMode)
                     comboTema.SelectedItem = item;
         }
 
+        /// <summary>Runs the action on the window's thread; dropped once the window is gone (e.g. Application.Exit in the bridge).</summary>
+        private void Post(MethodInvoker action)
+        {
+            if (IsHandleCreated)
+                BeginInvoke(action);
+        }
+
         /// <summary>Lines come from any thread.</summary>
         private void OnStatusLine(StatusLine line)
         {
-            BeginInvoke((MethodInvoker)(() => listStatus.TopIndex = listStatus.Items.Add(line)));
+            Post(() => listStatus.TopIndex = listStatus.Items.Add(line));
         }
 
         private void OnLoginStatus(bool autoLogin, bool rememberPassword)
         {
-            BeginInvoke((MethodInvoker)(() => pictureStatus.Image = rememberPassword ? Resources.red : Resources.green));
+            Post(() => pictureStatus.Image = rememberPassword ? Resources.red : Resources.green);
         }
 
         private void OnChartUpdate(string symbol, HistoryNeededEvent eventType)
         {
             string motivo = eventType == HistoryNeededEvent.Auction ? "leilão" : eventType == HistoryNeededEvent.Adjust ? "ajuste" : "tick perdido";
-            BeginInvoke((MethodInvoker)(() => TaskbarPopup.ShowPopup(symbol, "EvleLin - ", "Atualize o gráfico de " + symbol + " (" + motivo + ").", false, 5)));
+            Post(() => TaskbarPopup.ShowPopup(symbol, "EvleLin - ", "Atualize o gráfico de " + symbol + " (" + motivo + ").", false, 5));
         }
 
         private void FormPrincipal_FormClosed(object sender, FormClosedEventArgs e)

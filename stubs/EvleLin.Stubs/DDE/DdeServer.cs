@@ -129,9 +129,8 @@ namespace tzDDE.Server
                                 break;
                         }
                     }
-                    catch (Exception e)
+                    catch (Exception)
                     {
-                        Console.Error.WriteLine("DBG " + e);
                     }
                     c.Send(answer);
                 }

@@ -24,15 +24,6 @@ namespace ComponentFactory.Krypton.Toolkit
 
         private static PaletteModeManager mode = PaletteModeManager.ProfessionalSystem;
 
-        public KryptonManager()
-        {
-        }
-
-        public KryptonManager(IContainer container)
-        {
-            container.Add(this);
-        }
-
         public PaletteModeManager GlobalPaletteMode
         {
             get { return mode; }

@@ -5,6 +5,24 @@ using System.Windows.Forms;
 
 namespace ComponentFactory.Krypton.Toolkit
 {
+    /// <summary>Colour sets that KryptonManager.GlobalPaletteMode can apply.</summary>
+    public enum PaletteModeManager { ProfessionalSystem, Office2007Blue, Office2007Silver, Office2007Black, SparkleBlue }
+
+    public enum HeaderStyle { Form, Secondary }
+
+    public enum LabelStyle { NormalPanel }
+
+    public enum InheritBool { Inherit, True, False }
+
+    /// <summary>Disabled draws the image greyed out.</summary>
+    public enum PaletteImageEffect { Inherit, Disabled }
+
+    public enum PaletteBackStyle { GridBackgroundList, GridBackgroundSheet }
+
+    public enum DataGridViewStyle { Sheet }
+
+    public enum GridStyle { Sheet }
+
     /// <summary>
     /// Text and image of a button, label or check box: Text is the control's own Text, so setting
     /// either one first gives the same result; Image is shown by the control.
@@ -27,14 +45,9 @@ namespace ComponentFactory.Krypton.Toolkit
         public ImageStates ImageStates { get; } = new ImageStates();
         public Image Image { get { return image; } set { image = value; show(Transparent(image, transparent)); } }
 
-        /// <summary>Colour of the image drawn transparent.</summary>
-        public Color ImageTransparentColor
-        {
-            get { return transparent; }
-            set { transparent = value; show(Transparent(image, transparent)); }
-        }
+        public Color ImageTransparentColor { get { return transparent; } set { transparent = value; show(Transparent(image, transparent)); } }
 
-        /// <summary>A copy of the image with the colour made transparent, or the image itself when no colour is given.</summary>
+        /// <summary>A copy of the image with the colour made transparent (the image itself when no colour is set).</summary>
         internal static Image Transparent(Image image, Color color)
         {
             if (image == null || color.IsEmpty)
@@ -53,12 +66,10 @@ namespace ComponentFactory.Krypton.Toolkit
         public Image ImageCheckedTracking { get; set; }
     }
 
-    /// <summary>Heading (the header's Text), description and image of a KryptonHeader.</summary>
+    /// <summary>Heading (the header's Text), description and image of a KryptonHeader; the last two are kept.</summary>
     public class HeaderValues
     {
         private readonly KryptonHeader owner;
-        private string description;
-        private Image image;
 
         internal HeaderValues(KryptonHeader owner)
         {
@@ -66,24 +77,15 @@ namespace ComponentFactory.Krypton.Toolkit
         }
 
         public string Heading { get { return owner.Text; } set { owner.Text = value; } }
-        public string Description { get { return description; } set { description = value; owner.Fit(); } }
-        public Image Image { get { return image; } set { image = value; owner.Fit(); } }
+        public string Description { get; set; }
+        public Image Image { get; set; }
     }
 
     /// <summary>Text settings: MultiLine shows the text's line breaks; Color1 is the text colour (Color2 kept).</summary>
     public class PaletteText
     {
-        private readonly Action changed;
-        private InheritBool multiLine;
-        private Color color1 = Color.Empty;
-
-        internal PaletteText(Action changed)
-        {
-            this.changed = changed;
-        }
-
-        public InheritBool MultiLine { get { return multiLine; } set { multiLine = value; changed(); } }
-        public Color Color1 { get { return color1; } set { color1 = value; changed(); } }
+        public InheritBool MultiLine { get; set; }
+        public Color Color1 { get; set; }
         public Color Color2 { get; set; }
     }
 
@@ -93,13 +95,12 @@ namespace ComponentFactory.Krypton.Toolkit
         private readonly Control owner;
         private Font font;
 
-        internal PaletteContent(Control owner, Action changed)
+        internal PaletteContent(Control owner)
         {
             this.owner = owner;
-            ShortText = new PaletteText(changed);
         }
 
-        public PaletteText ShortText { get; }
+        public PaletteText ShortText { get; } = new PaletteText();
         public Padding Padding { get; set; }
 
         public Font Font
@@ -112,9 +113,9 @@ namespace ComponentFactory.Krypton.Toolkit
     /// <summary>State of a header or text box.</summary>
     public class ContentState
     {
-        internal ContentState(Control owner, Action changed)
+        internal ContentState(Control owner)
         {
-            Content = new PaletteContent(owner, changed);
+            Content = new PaletteContent(owner);
         }
 
         public PaletteContent Content { get; }
@@ -123,29 +124,14 @@ namespace ComponentFactory.Krypton.Toolkit
     /// <summary>State of a label: its short and long text and its image effect.</summary>
     public class LabelState
     {
-        internal LabelState(Action changed)
-        {
-            ShortText = new PaletteText(changed);
-            LongText = new PaletteText(changed);
-            Image = new PaletteImage(changed);
-        }
-
-        public PaletteText ShortText { get; }
-        public PaletteText LongText { get; }
-        public PaletteImage Image { get; }
+        public PaletteText ShortText { get; } = new PaletteText();
+        public PaletteText LongText { get; } = new PaletteText();
+        public PaletteImage Image { get; } = new PaletteImage();
     }
 
     public class PaletteImage
     {
-        private readonly Action changed;
-        private PaletteImageEffect effect;
-
-        internal PaletteImage(Action changed)
-        {
-            this.changed = changed;
-        }
-
-        public PaletteImageEffect Effect { get { return effect; } set { effect = value; changed(); } }
+        public PaletteImageEffect Effect { get; set; }
     }
 
     /// <summary>Grid styles; kept, the grid draws as a plain DataGridView.</summary>

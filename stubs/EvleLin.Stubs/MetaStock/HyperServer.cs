@@ -85,7 +85,7 @@ namespace Vellanex.EvleLin
 
         public static int HandleTick(string symbol, ref MSAREALTIMEDATA data)
         {
-            Send(null, string.Format(CultureInfo.InvariantCulture, "tick {0} {1:yyyy-MM-dd HH:mm:ss} ultimo={2:0.######} volume={3} total={4} abertura={5:0.######} maxima={6:0.######} minima={7:0.######} anterior={8:0.######}",
+            Send(null, string.Format(CultureInfo.InvariantCulture, "tick {0} {1:yyyy-MM-dd HH:mm:ss} ultimo={2:0.####} volume={3} total={4} abertura={5:0.####} maxima={6:0.####} minima={7:0.####} anterior={8:0.####}",
                 symbol, DateTime.FromOADate(data.DT), data.Last, data.TradeVolume, data.TotalVolume, data.Open, data.High, data.Low, data.PreviousClose));
             return 0;
         }
@@ -94,7 +94,7 @@ namespace Vellanex.EvleLin
         public static int HandleHistory(int requestId, MSAHISTORYDATA[] bars, int count)
         {
             for (int i = 0; i < count; i++)
-                Send(null, string.Format(CultureInfo.InvariantCulture, "history {0} {1:yyyy-MM-dd HH:mm} abertura={2:0.######} maxima={3:0.######} minima={4:0.######} fechamento={5:0.######} volume={6}",
+                Send(null, string.Format(CultureInfo.InvariantCulture, "history {0} {1:yyyy-MM-dd HH:mm} abertura={2:0.####} maxima={3:0.####} minima={4:0.####} fechamento={5:0.####} volume={6}",
                     requestId, DateTime.FromOADate(bars[i].DT), bars[i].Open, bars[i].High, bars[i].Low, bars[i].Close, bars[i].Volume));
             Send(null, "end " + requestId + " " + count);
             return 0;

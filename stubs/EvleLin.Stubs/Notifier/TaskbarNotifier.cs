@@ -6,9 +6,8 @@ using System.Windows.Forms;
 namespace CustomUIControls
 {
     /// <summary>
-    /// Borderless top-most pop-up at the bottom right of the primary screen's working area, shaped by
-    /// its background bitmap. Show fades it in, keeps it, fades it out and closes it, each phase for
-    /// its given milliseconds.
+    /// Borderless top-most pop-up at the bottom right of the working area, shaped by its background
+    /// bitmap; Show fades it in, keeps it, fades it out and closes it.
     /// </summary>
     public class TaskbarNotifier : Form
     {
@@ -43,7 +42,7 @@ namespace CustomUIControls
         public bool TitleClickable { get; set; }
         public bool ContentClickable { get; set; }
 
-        /// <summary>Frames a clickable title or content while the mouse is over it.</summary>
+        /// <summary>Kept; no selection frame is drawn.</summary>
         public bool EnableSelectionRectangle { get; set; }
 
         /// <summary>Does not start hiding while the mouse is over the pop-up.</summary>
@@ -136,16 +135,6 @@ namespace CustomUIControls
             }
         }
 
-        protected override void OnMouseMove(MouseEventArgs e)
-        {
-            base.OnMouseMove(e);
-            bool hot = (CloseClickable && CloseBounds.Contains(e.Location)) || (TitleClickable && TitleRectangle.Contains(e.Location))
-                || (ContentClickable && ContentRectangle.Contains(e.Location));
-            Cursor = hot ? Cursors.Hand : Cursors.Default;
-            if (EnableSelectionRectangle)
-                Invalidate();
-        }
-
         protected override void OnMouseUp(MouseEventArgs e)
         {
             base.OnMouseUp(e);
@@ -175,24 +164,6 @@ namespace CustomUIControls
                 TextRenderer.DrawText(e.Graphics, title, bold, TitleRectangle, Color.Black, TextFormatFlags.Left | TextFormatFlags.EndEllipsis);
             TextRenderer.DrawText(e.Graphics, content, Font, ContentRectangle, Color.Black,
                 TextFormatFlags.HorizontalCenter | TextFormatFlags.VerticalCenter | TextFormatFlags.WordBreak);
-            if (!EnableSelectionRectangle)
-                return;
-            Point mouse = PointToClient(Cursor.Position);
-            if (TitleClickable && TitleRectangle.Contains(mouse))
-                ControlPaint.DrawFocusRectangle(e.Graphics, TitleRectangle);
-            if (ContentClickable && ContentRectangle.Contains(mouse))
-                ControlPaint.DrawFocusRectangle(e.Graphics, ContentRectangle);
-        }
-
-        protected override void Dispose(bool disposing)
-        {
-            if (disposing)
-            {
-                timer.Dispose();
-                background?.Dispose();
-                closeImage?.Dispose();
-            }
-            base.Dispose(disposing);
         }
     }
 }

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
+using System.Drawing;
 using System.Windows.Forms;
 using ComponentFactory.Krypton.Toolkit;
 
@@ -8,21 +9,23 @@ namespace Vellanex.EvleLin.DDE
 {
     /// <summary>
     /// Setup of the DDE links: one row per symbol and field, with the service, topic and item that give it.
-    /// Rows are added in the grid's last line, changed in place and removed with Remover; Salvar writes the DDEConfig.
+    /// A row is added or changed from the boxes below the list and removed with Remover; Salvar writes the DDEConfig.
     /// </summary>
     public class FormDDESetup : KryptonForm
     {
         private readonly string baseDirectory;
         internal readonly DataTable Links = new DataTable("Links");
         internal readonly KryptonDataGridView Grade = new KryptonDataGridView();
-        internal readonly KryptonButton Salvar = new KryptonButton();
+        /// <summary>Ativo, Serviço, Tópico and Item boxes.</summary>
+        internal readonly KryptonTextBox[] Caixas = { new KryptonTextBox(), new KryptonTextBox(), new KryptonTextBox(), new KryptonTextBox() };
+        internal readonly KryptonComboBox Campo = new KryptonComboBox();
+        internal readonly KryptonButton Adicionar = new KryptonButton(), Alterar = new KryptonButton(), Salvar = new KryptonButton();
 
         public FormDDESetup(string baseDirectory)
         {
             this.baseDirectory = baseDirectory;
             Text = "Configuração do DDE";
-            Width = 720;
-            Height = 420;
+            ClientSize = new Size(720, 420);
             StartPosition = FormStartPosition.CenterScreen;
             foreach (string c in new[] { "Ativo", "Campo", "Serviço", "Tópico", "Item" })
                 Links.Columns.Add(c);
@@ -33,45 +36,74 @@ namespace Vellanex.EvleLin.DDE
             KryptonHeader header = new KryptonHeader { Dock = DockStyle.Top };
             header.Values.Heading = "Vínculos DDE de ativos que não são do servidor";
             Grade.Dock = DockStyle.Fill;
-            Grade.DataSource = Links;
+            Grade.ReadOnly = true;
+            Grade.AllowUserToAddRows = false;
+            Grade.MultiSelect = false;
+            Grade.SelectionMode = DataGridViewSelectionMode.FullRowSelect;
             Grade.AutoSizeColumnsMode = DataGridViewAutoSizeColumnsMode.Fill;
+            Grade.DataSource = Links;
+            Grade.SelectionChanged += Grade_SelectionChanged;
 
-            KryptonPanel panel = new KryptonPanel { Dock = DockStyle.Bottom, Height = 44 };
-            KryptonLabel dica = new KryptonLabel { Left = 8, Top = 12, AutoSize = true };
-            dica.Values.Text = "Campo: Ultimo, Hora ou Negocios";
-            KryptonButton remover = Botao(new KryptonButton(), "Remover", 380, (s, e) => { foreach (DataGridViewRow r in Grade.SelectedRows) if (!r.IsNewRow) Grade.Rows.Remove(r); });
-            KryptonButton cancelar = Botao(new KryptonButton(), "Cancelar", 580, (s, e) => Close());
-            panel.Controls.AddRange(new Control[] { dica, remover, Botao(Salvar, "Salvar", 480, Salvar_Click), cancelar });
+            KryptonPanel panel = new KryptonPanel { Dock = DockStyle.Bottom, Height = 100 };
+            Control[] editores = { Caixas[0], Campo, Caixas[1], Caixas[2], Caixas[3] };
+            Campo.DropDownStyle = ComboBoxStyle.DropDownList;
+            Campo.Items.AddRange(Enum.GetNames(typeof(DDEField)));
+            Campo.SelectedIndex = 0;
+            for (int i = 0; i < editores.Length; i++)
+            {
+                KryptonLabel rotulo = new KryptonLabel { Location = new Point(8 + i * 140, 6), AutoSize = true };
+                rotulo.Values.Text = Links.Columns[i].ColumnName;
+                editores[i].SetBounds(8 + i * 140, 26, 130, 24);
+                panel.Controls.AddRange(new Control[] { rotulo, editores[i] });
+            }
+            panel.Controls.AddRange(new Control[] {
+                Botao(Adicionar, "Adicionar", 8, (s, e) => Gravar(Links.NewRow())),
+                Botao(Alterar, "Alterar", 108, (s, e) => { if (Grade.CurrentRow != null) Gravar(((DataRowView)Grade.CurrentRow.DataBoundItem).Row); }),
+                Botao(new KryptonButton(), "Remover", 208, (s, e) => { if (Grade.CurrentRow != null) ((DataRowView)Grade.CurrentRow.DataBoundItem).Row.Delete(); }),
+                Botao(Salvar, "Salvar", 520, Salvar_Click),
+                Botao(new KryptonButton(), "Cancelar", 620, (s, e) => Close()) });
             Controls.AddRange(new Control[] { Grade, panel, header });
         }
 
         private static KryptonButton Botao(KryptonButton b, string texto, int left, EventHandler click)
         {
             b.Values.Text = texto;
-            b.SetBounds(left, 8, 90, 28);
+            b.SetBounds(left, 62, 90, 28);
             b.Click += click;
             return b;
         }
 
-        /// <summary>Checks every row and saves them; a row with an empty cell or an unknown field is pointed out instead.</summary>
+        /// <summary>Shows the selected link in the boxes, to be changed.</summary>
+        private void Grade_SelectionChanged(object sender, EventArgs e)
+        {
+            if (Grade.CurrentRow == null || Grade.CurrentRow.DataBoundItem == null)
+                return;
+            DataRow r = ((DataRowView)Grade.CurrentRow.DataBoundItem).Row;
+            Caixas[0].Text = r[0].ToString();
+            Campo.SelectedItem = r[1].ToString();
+            for (int i = 1; i < 4; i++)
+                Caixas[i].Text = r[i + 1].ToString();
+        }
+
+        /// <summary>Puts the boxes into the row (added when new); every box must be filled.</summary>
+        private void Gravar(DataRow r)
+        {
+            string[] v = Array.ConvertAll(Caixas, c => c.Text.Trim());
+            if (Array.IndexOf(v, "") >= 0)
+            {
+                MessageBox.Show(this, "Preencha ativo, serviço, tópico e item.", Text);
+                return;
+            }
+            r.ItemArray = new object[] { v[0].ToUpper(), Campo.SelectedItem, v[1], v[2], v[3] };
+            if (r.RowState == DataRowState.Detached)
+                Links.Rows.Add(r);
+        }
+
         private void Salvar_Click(object sender, EventArgs e)
         {
-            Grade.EndEdit();
             DDEConfig config = new DDEConfig();
-            for (int i = 0; i < Links.Rows.Count; i++)
-            {
-                DataRow r = Links.Rows[i];
-                if (r.RowState == DataRowState.Deleted)
-                    continue;
-                DDEField field;
-                string[] v = Array.ConvertAll(r.ItemArray, o => Convert.ToString(o).Trim());
-                if (Array.IndexOf(v, "") >= 0 || !Enum.TryParse(v[1], true, out field) || !Enum.IsDefined(typeof(DDEField), field))
-                {
-                    MessageBox.Show(this, "Linha " + (i + 1) + ": preencha todas as colunas; o campo deve ser Ultimo, Hora ou Negocios.", Text);
-                    return;
-                }
-                config.Set(v[0].ToUpper(), field, new DDEUri(v[2], v[3], v[4]));
-            }
+            foreach (DataRow r in Links.Select())
+                config.Set((string)r[0], (DDEField)Enum.Parse(typeof(DDEField), (string)r[1]), new DDEUri((string)r[2], (string)r[3], (string)r[4]));
             config.Save(baseDirectory);
             DialogResult = DialogResult.OK;
         }

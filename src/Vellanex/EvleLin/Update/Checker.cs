@@ -37,8 +37,10 @@ namespace Vellanex.EvleLin.Update
             if (FormAtualizacaoPendente.Show(type) != DialogResult.Yes)
                 return;
             FormAtualizandoVersao.ShowForm();
-            Process.Start(HTTPClient.DownloadSetup(Configuracoes.CacheDir()));
+            string setup = HTTPClient.DownloadSetup(Configuracoes.CacheDir());
+            // Exit first, so the program ends even when the setup cannot be started.
             Application.Exit();
+            Process.Start(setup);
         }
     }
 }
