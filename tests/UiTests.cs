@@ -140,6 +140,7 @@ namespace EvleLin.Tests
         {
             this.server = server;
             HTTPClient.URL = server.Url;
+            Environment.SetEnvironmentVariable("TZMSREALTIMEURL", server.Url);
         }
 
         [Fact]

@@ -25,6 +25,8 @@ namespace AppStartup
             // Registered before anything else so that failures during startup are also written to
             // the crash file.
             AppDomain.CurrentDomain.UnhandledException += new UnhandledExceptionEventHandler(OnUnhandledException);
+            // Window-thread exceptions never reach the handler above (Mono ends the program without it): log them, then end.
+            Application.ThreadException += (s, e) => { OnUnhandledException(s, new UnhandledExceptionEventArgs(e.Exception, true)); Application.Exit(); };
 
             // The parameterless Run only takes the named mutex; it does not bring the existing
             // window forward, so a second copy just exits.

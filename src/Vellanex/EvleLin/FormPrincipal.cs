@@ -76,8 +76,7 @@ namespace Vellanex.EvleLin
         {
             StatusManager.Instance.OnLine -= OnStatusLine;
             LoginState2.GetInstance().StatusChanged -= OnLoginStatus;
-            if (bridge != null)
-                bridge.Dispose();
+            bridge.Dispose();
             FormAbout.ForceClose();
         }
 
@@ -118,7 +117,7 @@ namespace Vellanex.EvleLin
             panel.Controls.AddRange(new Control[] {
                 pictureStatus,
                 Button("Configurações", 44, (s, e) => bridge.OpenConfiguration()),
-                Button("Reiniciar DDE", 80, (s, e) => bridge.RestartDde()),
+                Button("Reiniciar DDE", 80, (s, e) => { if (bridge.DdeClient != null) bridge.RestartDde(); }), // no DDE in auto-login mode
                 Button("Mini livro", 116, (s, e) => new FormMinibook().Show()),
                 Button("Ativos por mil", 152, (s, e) => FormAtivosPorMil.DoShow()),
                 Button("Suporte", 188, (s, e) => FormIE.Navigate(HTTPClient.URL + "/support")),

@@ -17,7 +17,7 @@ namespace tzDDE.Client
     public class DdeClient : IDisposable
     {
         /// <summary>How long a command waits for its answer (a person may be typing it).</summary>
-        public static int Timeout = 60000;
+        private const int Timeout = 60000;
 
         public readonly string Service;
         public readonly string Topic;

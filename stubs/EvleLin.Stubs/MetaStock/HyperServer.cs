@@ -8,6 +8,7 @@ using System.Net;
 using System.Net.Sockets;
 using System.Text;
 using System.Threading;
+using System.Windows.Forms;
 using Vellanex.Timezone;
 
 namespace Vellanex.EvleLin
@@ -50,7 +51,7 @@ namespace Vellanex.EvleLin
 
         private const string Usage = "comandos: history SIMBOLO aaaa-mm-dd aaaa-mm-dd INTERVALO | ticks SIMBOLO | cancel SIMBOLO";
         private static TcpListener listener;
-        private static SynchronizationContext context;
+        private static Control context;
         private static readonly List<StreamWriter> players = new List<StreamWriter>();
         private static int lastRequestId;
 
@@ -60,7 +61,13 @@ namespace Vellanex.EvleLin
             OnRequestHistory = null;
             OnRequestTicks = null;
             OnCancelTicks = null;
-            context = SynchronizationContext.Current;
+            // A control of Start's thread: Mono's WindowsFormsSynchronizationContext posts to the first UI thread of the process.
+            context = null;
+            if (SynchronizationContext.Current != null)
+            {
+                context = new Control();
+                context.CreateControl();
+            }
             if (listener != null)
                 listener.Stop();
             listener = null;
@@ -184,11 +191,11 @@ namespace Vellanex.EvleLin
             }
         }
 
-        /// <summary>Runs the event on the thread that called Start (its context), or here when it had none.</summary>
+        /// <summary>Runs the event on the thread that called Start, or here when it had no message loop.</summary>
         private static void Raise(Action raise)
         {
             if (context != null)
-                context.Post(state => raise(), null);
+                context.BeginInvoke(raise);
             else
                 raise();
         }

@@ -47,7 +47,6 @@ namespace Vellanex.EvleLin.DDE
             this.baseDirectory = baseDirectory;
             proibidos = (string[])forbiddenSymbols.Clone();
             Array.Sort(proibidos);
-            config = DDEConfig.Load(baseDirectory);
         }
 
         /// <summary>The symbols the server provides, sorted; they are never read over DDE.</summary>

@@ -26,8 +26,7 @@ namespace Vellanex.EvleLin.Update
                 StatusManager.Instance.RegisterLine(Grupo.Warning, Modulo.Update, "Não foi possível verificar atualizações: " + ex.Message);
                 return;
             }
-            // ProductVersion may carry a "+revision" suffix.
-            if (new Version(version.Number) <= new Version(Application.ProductVersion.Split('+')[0]) || Application.OpenForms.Count == 0)
+            if (new Version(version.Number) <= new Version(Application.ProductVersion) || Application.OpenForms.Count == 0)
                 return;
             Application.OpenForms[0].BeginInvoke((MethodInvoker)(() => Offer(version.Mandatory ? 1 : 0)));
         }
