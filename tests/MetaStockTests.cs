@@ -72,7 +72,7 @@ namespace EvleLin.Tests
                 Bridge.Advisor = new DDEAdvisor(window);
                 Bridge.ChartUpdateRequested += (symbol, e) => { lock (ChartUpdates) ChartUpdates.Add(symbol + " " + e); };
                 ready.Set();
-                Application.Run();
+                Application.Run(window);
             });
             ui.SetApartmentState(ApartmentState.STA);
             ui.Start();
@@ -144,7 +144,8 @@ namespace EvleLin.Tests
         {
             player.Close();
             Bridge.Dispose();
-            window.Invoke((MethodInvoker)Application.ExitThread);
+            // Closing the main form ends the loop; ExitThread would post its quit to Mono's shared parent window, i.e. to another thread.
+            window.Invoke((MethodInvoker)window.Close);
             HTTPClient.StopRealtime();
             server.Dispose();
             foreach (string root in Roots)

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -341,6 +342,100 @@ namespace EvleLin.Tests
             Assert.StartsWith("Versão: " + typeof(FormAbout).Assembly.GetName().Version, seen[0]);
             Assert.Equal(new[] { seen[0], HTTPClient.lastLogin, server.Url, seen[0] }, seen);
             Assert.Null(FormAbout.frm);
+        }
+        [Fact]
+        public void StartTakesTheOnlyCopyAndAppendsUnhandledExceptionsToCritical()
+        {
+            // Within one process the named mutex is shared under Mono too: a second Run is refused.
+            SingleInstance.SingleApplication.Run();
+            Assert.False(SingleInstance.SingleApplication.Run());
+            string critical = Path.Combine(Configuracoes.CacheDir(), "Critical.txt");
+            int before = File.Exists(critical) ? File.ReadAllText(critical).Length : 0;
+            typeof(AppStartup.Program).GetMethod("OnUnhandledException", BindingFlags.NonPublic | BindingFlags.Static)
+                .Invoke(null, new object[] { null, new UnhandledExceptionEventArgs(new InvalidOperationException("falha de teste"), true) });
+            Assert.Contains("System.InvalidOperationException" + Environment.NewLine + "falha de teste", File.ReadAllText(critical).Substring(before));
+        }
+
+        [Fact]
+        public void UnreachableServerOpensTheInstabilityNoticeAndLoginStays()
+        {
+            HTTPClient.URL = "http://127.0.0.1:1";
+            bool notice = false;
+            using (FormLogin login = new FormLogin())
+            using (Ui.When<FormInstabilidade>(f => { notice = true; f.Close(); }))
+            {
+                login.textUsuario.Text = server.User[0];
+                login.textSenha.Text = server.User[1];
+                login.buttonEntrar_Click(null, EventArgs.Empty);
+                Assert.True(notice);
+                Assert.Equal(DialogResult.None, login.DialogResult);
+            }
+        }
+
+        [Fact]
+        public void MainWindowPopsUpChartUpdatesAndAppliesTheChosenTheme()
+        {
+            bool equis = Registry.CurrentUser.OpenSubKey("Software\\Equis") != null;
+            FormPrincipal form = new FormPrincipal();
+            try
+            {
+                form.Show();
+                Color before = form.BackColor;
+                form.comboTema.SelectedIndex = 3;
+                Assert.NotEqual(before, form.BackColor);
+                int open = Application.OpenForms.Count;
+                form.bridge.GetType().GetMethod("RaiseChartUpdate", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form.bridge, new object[] { "PETR4", HistoryNeededEvent.Auction });
+                Ui.Pump(() => Application.OpenForms.Count > open);
+                Form popup = Application.OpenForms[Application.OpenForms.Count - 1];
+                Assert.True(popup.TopMost);
+                Assert.Equal(Screen.PrimaryScreen.WorkingArea.Right, popup.Right);
+                popup.Close();
+            }
+            finally
+            {
+                form.comboTema.SelectedIndex = 0;
+                form.Close();
+                HTTPClient.StopRealtime();
+                if (!equis)
+                    Registry.CurrentUser.DeleteSubKeyTree("Software\\Equis", false);
+            }
+        }
+
+        [Fact]
+        public void SupportWindowIsReusedWhileOpen()
+        {
+            FormIE.Navigate(server.Url + "/support");
+            FormIE first = FormIE.frmBrowser;
+            FormIE.Navigate(server.Url + "/support");
+            Assert.Same(first, FormIE.frmBrowser);
+            Assert.True(first.Visible);
+            first.Close();
+            FormIE.Navigate(server.Url + "/support");
+            Assert.NotSame(first, FormIE.frmBrowser);
+            FormIE.frmBrowser.Close();
+        }
+
+        [Fact]
+        public void InternalLogGoesToTheSymbolsFileOnlyInDebugMode()
+        {
+            bool ativado = StatusManager.Instance.ativado;
+            string file = Path.Combine(Configuracoes.CacheDir(), "TESTE3.log");
+            using (new RegistryBackup("Software\\VellaNex\\EvleLin\\Config"))
+            try
+            {
+                StatusManager.Instance.ativado = true;
+                Configuracoes.Save("DebugMode", false);
+                StatusManager.Instance.RegisterInternalLog("TESTE3", "fora");
+                Assert.False(File.Exists(file));
+                Configuracoes.Save("DebugMode", true);
+                StatusManager.Instance.RegisterInternalLog("TESTE3", "dentro");
+                Assert.EndsWith(" dentro" + Environment.NewLine, File.ReadAllText(file));
+            }
+            finally
+            {
+                StatusManager.Instance.ativado = ativado;
+                File.Delete(file);
+            }
         }
     }
 }
