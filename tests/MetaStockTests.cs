@@ -201,6 +201,41 @@ namespace EvleLin.Tests
             Assert.Equal(first.Select(l => l.Replace("fechamento=14", "fechamento=99")), History());
         }
 
+        [Fact]
+        public void FailedHistoryIsLoggedAndResumesTheFeed()
+        {
+            List<StatusLine> log = StatusManager.Instance.Lines;
+            int seen = log.Count;
+            HyperServer.TimezoneName = "Zona/Inexistente";
+            try
+            {
+                f.Play("history IBOV 2026-12-10 2026-12-10 60");
+                MetaStockBridge.WaitFor(() => { lock (log) return log.Skip(seen).Any(l => l.Texto.StartsWith("IBOV Erro ao processar histórico")); });
+                MetaStockBridge.WaitFor(() => f.Bridge.Feeder.IsStockRunning("IBOV"));
+            }
+            finally
+            {
+                HyperServer.TimezoneName = "UTC";
+            }
+        }
+
+        [Fact]
+        public void CancelWithoutDdeClientPausesTheSymbol()
+        {
+            DdeFeed.DdeFeedClient dde = f.Bridge.DdeClient;
+            f.Bridge.DdeClient = null;  // as in auto-login mode
+            try
+            {
+                f.Bridge.ForceStartTick("VALE3");
+                f.Bridge.ForceStopTick("VALE3");
+                Assert.False(f.Bridge.Feeder.IsStockRunning("VALE3"));
+            }
+            finally
+            {
+                f.Bridge.DdeClient = dde;
+            }
+        }
+
         private List<string> History()
         {
             f.Play("history IBOV 2026-12-10 2026-12-10 60");
@@ -252,6 +287,8 @@ namespace EvleLin.Tests
             object tracker = ((IDictionary)typeof(TickRegistry).GetField("trackers", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null))["TRG"];
             tracker.GetType().GetField("boundaryChangedTicks", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(tracker, (long)Environment.TickCount - 70000);
             Assert.Equal(TickCheck.Loose, TickRegistry.CheckTick(Trade("TRG", 2, 1, Day.AddDays(1).AddSeconds(30))));
+            // Numbering restarts on the same day of a later month.
+            Assert.Equal(TickCheck.Put, TickRegistry.CheckTick(Trade("TRG", 1, 0, Day.AddDays(1).AddMonths(1))));
         }
 
         [Theory]
@@ -302,6 +339,22 @@ namespace EvleLin.Tests
             feeder.StopAll();
             Assert.Equal(new[] { "5N", "6N", "9*", "1N" }, passed);
             Assert.Equal(new[] { "FDR LostTick" }, needed);
+        }
+
+        [Fact]
+        public void FeederKeepsEveryTickWhileStocksAreAddedAndDrained()
+        {
+            VellanexFeeder feeder = new VellanexFeeder { Online = true };
+            int passed = 0;
+            feeder.OnNewTick += () => { feeder.SafeDequeue(); Interlocked.Increment(ref passed); };
+            feeder.ResumeFeed("ZZZ", 0);
+            Thread adder = new Thread(() => { for (int i = 0; i < 3000; i++) feeder.PauseFeed("A" + i); });
+            adder.Start();
+            for (uint order = 1; order <= 300; order++, Thread.SpinWait(5000))
+                feeder.SafeEnqueueinSymbolsTicks(Trade("ZZZ", order, order - 1, Day));
+            adder.Join();
+            MetaStockBridge.WaitFor(() => passed == 300);
+            feeder.StopAll();
         }
 
         private static HTTPClient.Tick Trade(string symbol, uint order, uint previous, DateTime time)

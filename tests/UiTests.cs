@@ -276,17 +276,19 @@ namespace EvleLin.Tests
                 Assert.True(found.Rows.Count > 0);
                 Assert.All(found.Rows.Cast<DataGridViewRow>(), r => Assert.Contains(symbol.Substring(0, 3), ((System.Data.DataRowView)r.DataBoundItem)["Ativo"].ToString()));
 
-                Ui.Get<Control>(first, "SimboloTextBox").Text = "NAOEXISTE";
-                Ui.Call(first, "FilterSimbolo");
-                Assert.Equal("Símbolo não encontrado", Ui.Get<Control>(first, "ErrorLabel").Text);
-
                 Ui.Get<Control>(first, "SimboloTextBox").Text = symbol;
                 Ui.Call(first, "FilterSimbolo");
                 DataGridView book = Ui.Get<DataGridView>(first, "MiniGrid");
+                Assert.True(book.Visible);
+                Assert.False(found.Visible);
                 server.Publish("B;" + symbol + ";N;1,10.50,10.52,1200,800,5,3;2,10.49,10.53,900,1500,4,6\n");
                 Ui.Pump(() => book.Rows[1].Cells[4].Value != null);
                 Assert.Equal(5, book.Rows.Count);
                 Assert.Equal(1500L, book.Rows[1].Cells[4].Value);
+
+                Ui.Get<Control>(first, "SimboloTextBox").Text = "NAOEXISTE";
+                Ui.Call(first, "FilterSimbolo");
+                Assert.Equal("Símbolo não encontrado", Ui.Get<Control>(first, "ErrorLabel").Text);
 
                 File.WriteAllText(settings, "maxbooks=1");
                 second = new FormMinibook();

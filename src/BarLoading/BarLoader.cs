@@ -5,6 +5,7 @@ namespace BarLoading
     using Vellanex.Lib.Delivery.HTTP.Client;
     using Vellanex.EvleLin;
     using Vellanex.EvleLin.LoginState;
+    using Vellanex.EvleLin.Log;
     using System.Runtime.CompilerServices;
     
     /// <summary>
@@ -73,8 +74,9 @@ namespace BarLoading
 
                 return bars;
             }
-            catch (Exception)
+            catch (Exception error)
             {
+                StatusManager.Instance.RegisterLine(Grupo.Error, Modulo.MetaStockAdvisor, symbol + " Erro ao carregar barras: " + error.Message);
                 return new List<HTTPClient.Bar>();
             }
         }

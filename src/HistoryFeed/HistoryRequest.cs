@@ -38,7 +38,7 @@ namespace HistoryFeed
             DateTime dtRecebimento = DateTime.Now;
             
             // The feed is paused here, before queuing the work, and ProcessRequest resumes it as
-            // its last step once the bars are sent.
+            // its last step once the bars are sent (ProcessRequestCallback, when it fails).
             DDEmgr.Feeder.PauseFeed(Ativo);
 
             StatusManager.Instance.RegisterLine(Grupo.Log, Modulo.MetaStockAdvisor, "Requisição: " + Ativo + " " + DateTime.FromOADate(DateStart).ToShortDateString() + " até " + DateTime.FromOADate(DateEnd).ToShortDateString());
@@ -218,7 +218,15 @@ namespace HistoryFeed
             double DateStart = Convert.ToDouble(args[3]);
             double DateEnd = Convert.ToDouble(args[4]);
             DateTime dtRecebimento = Convert.ToDateTime(args[5]);
-            ProcessRequest(requestId, Ativo, AdjType, DateStart, DateEnd, dtRecebimento);
+            try
+            {
+                ProcessRequest(requestId, Ativo, AdjType, DateStart, DateEnd, dtRecebimento);
+            }
+            catch (Exception error)
+            {
+                StatusManager.Instance.RegisterLine(Grupo.Error, Modulo.MetaStockAdvisor, Ativo + " Erro ao processar histórico: " + error.Message);
+                DDEmgr.ResumeSymbol(Ativo, DateTime.MinValue, 0);
+            }
         }
     }
 }

@@ -570,9 +570,12 @@ namespace MetaStockRealtime
 
 		private void StopSymbol(string symbol, bool force)
 		{
-			// Assumes DdeClient exists, while StartSymbol allows it to be null.
 			this.Feeder.PauseFeed(symbol);
-			this.DdeClient.Unsubscribe(symbol);
+			bool flag = this.DdeClient != null;
+			if (flag)
+			{
+				this.DdeClient.Unsubscribe(symbol);
+			}
 		}
 
 		private void ConfigureDefaultPeriodicity()
@@ -596,9 +599,11 @@ namespace MetaStockRealtime
 							{
 								registryKey2.SetValue("Interval", 1);
 								registryKey2.SetValue("Periodicity", 73);
+								registryKey2.Close();
 							}
 						}
 					}
+					registryKey.Close();
 				}
 			}
 			catch
@@ -614,7 +619,7 @@ namespace MetaStockRealtime
 				StatusManager.Instance.RegisterLine(Grupo.Warning, Modulo.MetaStockAdvisor, "Configurando Cache do MetaStock...");
 				// Makes sure a "DAL 9.0" key exists, so the loop below always finds at least one
 				// DAL key to set.
-				Registry.CurrentUser.CreateSubKey("Software\\Equis\\DAL 9.0");
+				Registry.CurrentUser.CreateSubKey("Software\\Equis\\DAL 9.0").Close();
 				RegistryKey registryKey = Registry.CurrentUser.OpenSubKey("Software\\Equis");
 				bool flag = registryKey != null;
 				if (flag)
@@ -632,9 +637,11 @@ namespace MetaStockRealtime
 								// Setting the cache entries to 0 is applied to every DAL* version
 								// present.
 								registryKey2.SetValue("Max Cache Entries", 0);
+								registryKey2.Close();
 							}
 						}
 					}
+					registryKey.Close();
 				}
 			}
 			catch
@@ -667,9 +674,11 @@ namespace MetaStockRealtime
 								registryKey2.SetValue("OffsetVendorHours", 0);
 								registryKey2.SetValue("OffsetVendorTimeFlag", 0);
 								registryKey2.SetValue("ResponseTimeout", 120);
+								registryKey2.Close();
 							}
 						}
 					}
+					registryKey.Close();
 				}
 			}
 			catch
@@ -708,9 +717,11 @@ namespace MetaStockRealtime
 								{
 									list.Add(value.ToString() + "\\");
 								}
+								registryKey2.Close();
 							}
 						}
 					}
+					registryKey.Close();
 				}
 			}
 			catch
@@ -854,10 +865,13 @@ namespace MetaStockRealtime
 		}
 
 		/// <summary>
-		/// Stops the feeder, then disposes DDE. Feeder event handlers are not detached.
+		/// Detaches the data server's tick handlers, stops the feeder, then disposes DDE. Feeder
+		/// event handlers are not detached.
 		/// </summary>
 		public void Dispose()
 		{
+			HyperServer.OnRequestTicks -= this.ForceStartTick;
+			HyperServer.OnCancelTicks -= this.ForceStopTick;
 			bool flag = this.Feeder != null;
 			if (flag)
 			{

@@ -50,10 +50,9 @@ namespace TickState
         [MethodImpl(MethodImplOptions.NoInlining)]
         public bool IsStale()
         {
-            // Environment.TickCount wraps after about 24.9 days; the subtraction still gives the
-            // right gap across one wrap, since both values are Int32 widened to Int64 only if the
-            // stored value is first truncated.
-            return ((Environment.TickCount - boundaryChangedTicks) > 64935);
+            // Environment.TickCount wraps after about 24.9 days; the unchecked Int32 subtraction
+            // still gives the right gap across one wrap.
+            return (unchecked(Environment.TickCount - (int)boundaryChangedTicks) > 64935);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]

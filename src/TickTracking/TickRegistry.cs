@@ -99,7 +99,7 @@ namespace TickTracking
                 {
                     DateTime oldServerDateTime = HyperServer.GetLocalDate(checkStock.LastTick().Timestamp);
 
-                    if (oldServerDateTime.Day == HyperServer.GetLocalDate(tick.Timestamp).Day)
+                    if (oldServerDateTime.Date == HyperServer.GetLocalDate(tick.Timestamp).Date)
                     {
                         return TickCheck.Discard;
                     }

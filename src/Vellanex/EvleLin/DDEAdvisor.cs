@@ -323,9 +323,9 @@ namespace Vellanex.EvleLin
                             DDEServer().Advise(ativo, "MAX");
                         if (t.Low != tFrom.Low)
                             DDEServer().Advise(ativo, "MIN");
-                        // VAR and VAP are derived from Last, so they are advised together with
-                        // ULT.
-                        if (t.Last != tFrom.Last)
+                        // VAR and VAP are derived from Last and PreviousClose, so they are advised
+                        // when either changes.
+                        if (t.Last != tFrom.Last || t.PreviousClose != tFrom.PreviousClose)
                             DDEServer().Advise(ativo, "VAR");
                         if (t.PreviousClose != tFrom.PreviousClose)
                             DDEServer().Advise(ativo, "FEC");
@@ -333,7 +333,7 @@ namespace Vellanex.EvleLin
                             DDEServer().Advise(ativo, "QUL");
                         if (t.TradeFinancialVolume != tFrom.TradeFinancialVolume)
                             DDEServer().Advise(ativo, "VFU");
-                        if (t.Last != tFrom.Last)
+                        if (t.Last != tFrom.Last || t.PreviousClose != tFrom.PreviousClose)
                             DDEServer().Advise(ativo, "VAP");
                     }
                     if (m != null)

@@ -45,7 +45,8 @@ namespace Vellanex.EvleLin
             {
                 frm = new FormAbout();
                 frm.ShowDialog();
-                frm.Dispose();
+                // ForceClose may have disposed and dropped the window while it was open.
+                if (frm != null) frm.Dispose();
                 // Reset after disposal so the next call builds a fresh window.
                 frm = null;
                 return;

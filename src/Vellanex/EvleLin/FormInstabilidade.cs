@@ -44,6 +44,7 @@ namespace Vellanex.EvleLin
                 // Only the Fechar button sets OK; ControlBox is false, so there is no title-bar
                 // close button to return another result.
                 bool flag = instancia.ShowDialog() == DialogResult.OK;
+                instancia.Dispose();
                 instancia = null;
                 return flag;
             }

@@ -28,6 +28,8 @@ namespace Vellanex.EvleLin
         private NewTickDelegate newTickHandler;
         private HistoryNeededDelegate historyNeededHandler;
         private HTTPClient.RealtimeStatusChangeDelegate statusChangeHandler;
+        private HTTPClient.TickDelegate clientTickHandler;
+        private HTTPClient.RealtimeStatusChangeDelegate clientStatusHandler;
 
         public bool Online
         {
@@ -50,11 +52,10 @@ namespace Vellanex.EvleLin
 
             // Ticks for stocks with no queue entry are dropped. Only PauseFeed, ForceStartTick or
             // ResumeFeed create an entry.
-            if (symbolQueues.ContainsKey(Tick.Stock))
+            // The map's SyncRoot guards the map and every per-stock queue, as in DrainSymbolQueues.
+            lock (((ICollection)symbolQueues).SyncRoot)
             {
-                // Each per-stock queue is locked on its own SyncRoot, so producers for different
-                // stocks never wait on each other.
-                lock (((ICollection)symbolQueues[Tick.Stock]).SyncRoot)
+                if (symbolQueues.ContainsKey(Tick.Stock))
                 {
                     symbolQueues[Tick.Stock].Enqueue(Tick);
                 }
@@ -100,18 +101,20 @@ namespace Vellanex.EvleLin
                         {
                             adjustedStocks.Add(Dequed.Stock);
 
-                            if (historyNeededHandler != null)
+                            HistoryNeededDelegate adjustHandler = historyNeededHandler;
+                            if (adjustHandler != null)
                             {
-                                historyNeededHandler(Dequed.Stock, HistoryNeededEvent.Adjust);
+                                adjustHandler(Dequed.Stock, HistoryNeededEvent.Adjust);
                             }
                         }
                     }
                     else if (Dequed.Status == "*")
                     {
                         Log.StatusManager.Instance.RegisterLine(Grupo.Warning, Modulo.TickManager, "Prev Tick = " + Dequed.PreviousOrderNumber.ToString());
-                        if (historyNeededHandler != null)
+                        HistoryNeededDelegate lostTickHandler = historyNeededHandler;
+                        if (lostTickHandler != null)
                         {
-                            historyNeededHandler(Dequed.Stock, HistoryNeededEvent.LostTick);
+                            lostTickHandler(Dequed.Stock, HistoryNeededEvent.LostTick);
                         }
                     }
                 }
@@ -327,9 +330,10 @@ namespace Vellanex.EvleLin
                 {
                     DrainSymbolQueues();
 
-                    if (SafeCount() > 0 && newTickHandler != null)
+                    NewTickDelegate handler = newTickHandler;
+                    if (SafeCount() > 0 && handler != null)
                     {
-                        newTickHandler();
+                        handler();
                     }
 
                     Thread.Sleep(5);
@@ -340,6 +344,7 @@ namespace Vellanex.EvleLin
                     
                     // Exceptions are only written to the console so the loop keeps running.
                     Console.WriteLine("Pool " + Ex.Message);
+                    Thread.Sleep(5);
                 }
             }
 
@@ -349,13 +354,16 @@ namespace Vellanex.EvleLin
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void PauseFeed(string Stock)
         {
-            if (!symbolQueues.ContainsKey(Stock))
+            lock (((ICollection)symbolQueues).SyncRoot)
             {
-                // Pausing an unknown stock registers it in an inactive state, so its ticks queue
-                // up but are not forwarded until ResumeFeed.
-                symbolQueues.Add(Stock, new VA0gkFNoo20mURgj4h.StockTickQueue());
+                if (!symbolQueues.ContainsKey(Stock))
+                {
+                    // Pausing an unknown stock registers it in an inactive state, so its ticks queue
+                    // up but are not forwarded until ResumeFeed.
+                    symbolQueues.Add(Stock, new VA0gkFNoo20mURgj4h.StockTickQueue());
+                }
+                symbolQueues[Stock].IsActive = false;
             }
-            symbolQueues[Stock].IsActive = false;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -370,18 +378,24 @@ namespace Vellanex.EvleLin
                 System.Threading.Thread.Sleep(10);
             }
 
-            while (symbolQueues.Count > 0)
+            lock (((ICollection)symbolQueues).SyncRoot)
             {
-                symbolQueues.RemoveAt(0);
-            }     
+                while (symbolQueues.Count > 0)
+                {
+                    symbolQueues.RemoveAt(0);
+                }
+            }
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public bool ForceStartTick(string Stock)
         {
-            if (!symbolQueues.ContainsKey(Stock))
+            lock (((ICollection)symbolQueues).SyncRoot)
             {
-                symbolQueues.Add(Stock, new VA0gkFNoo20mURgj4h.StockTickQueue());
+                if (!symbolQueues.ContainsKey(Stock))
+                {
+                    symbolQueues.Add(Stock, new VA0gkFNoo20mURgj4h.StockTickQueue());
+                }
             }
             // Returns true only when the client reports that the feed is starting. The queue entry
             // is created either way.
@@ -391,26 +405,32 @@ namespace Vellanex.EvleLin
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void ResumeFeed(string Stock, long LastTick)
         {
-            if (symbolQueues.ContainsKey(Stock))
+            lock (((ICollection)symbolQueues).SyncRoot)
             {
-                symbolQueues[Stock].IsActive = true;
-                // The caller sets where the sequence resumes, so ticks at or below LastTick are
-                // discarded and gap checks continue from there.
-                symbolQueues[Stock].LastOrderNumber = LastTick;
-            }
-            else
-            {
-                // A newly added entry keeps the StockTickQueue defaults, and LastTick is not
-                // applied to it.
-                symbolQueues.Add(Stock, new VA0gkFNoo20mURgj4h.StockTickQueue());
+                if (symbolQueues.ContainsKey(Stock))
+                {
+                    symbolQueues[Stock].IsActive = true;
+                    // The caller sets where the sequence resumes, so ticks at or below LastTick are
+                    // discarded and gap checks continue from there.
+                    symbolQueues[Stock].LastOrderNumber = LastTick;
+                }
+                else
+                {
+                    // A newly added entry keeps the StockTickQueue defaults, and LastTick is not
+                    // applied to it.
+                    symbolQueues.Add(Stock, new VA0gkFNoo20mURgj4h.StockTickQueue());
+                }
             }
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
         public bool IsStockRunning(string Stock)
         {
-            if (symbolQueues.ContainsKey(Stock) && symbolQueues[Stock].IsActive)
+            lock (((ICollection)symbolQueues).SyncRoot)
             {
-                return true;
+                if (symbolQueues.ContainsKey(Stock) && symbolQueues[Stock].IsActive)
+                {
+                    return true;
+                }
             }
             return false;
         }
@@ -420,12 +440,13 @@ namespace Vellanex.EvleLin
         {
             // Handlers are attached before the realtime client starts, so no early tick or status
             // change is missed.
-            HTTPClient.OnTick += (HTTPClient.Tick a) => { SafeEnqueueinSymbolsTicks(a); };
-            HTTPClient.OnStatusChange += (HTTPClient.RealtimeConnectionStatus a ,System.Net.HttpStatusCode b, string c) =>
+            HTTPClient.OnTick += clientTickHandler = (HTTPClient.Tick a) => { SafeEnqueueinSymbolsTicks(a); };
+            HTTPClient.OnStatusChange += clientStatusHandler = (HTTPClient.RealtimeConnectionStatus a ,System.Net.HttpStatusCode b, string c) =>
             {
-                if (statusChangeHandler != null)
+                HTTPClient.RealtimeStatusChangeDelegate handler = statusChangeHandler;
+                if (handler != null)
                 {
-                    statusChangeHandler(a, b, c);
+                    handler(a, b, c);
                 }
             };
             HTTPClient.StartRealtime();
@@ -440,6 +461,8 @@ namespace Vellanex.EvleLin
             {
                 HTTPClient.StopRealtime();
             }
+            HTTPClient.OnTick -= clientTickHandler;
+            HTTPClient.OnStatusChange -= clientStatusHandler;
              StopAll();
         }
         volatile bool stopRequested = false;

@@ -51,7 +51,9 @@ namespace Vellanex.EvleLin.Apresentacao
                 formAtualizacaoPendente.labelMensagem2.Text = "Deseja atualizar agora? (Caso responda Não, o EvleLin\r\npoderá não funcionar adequadamente)";
             }
 
-            return formAtualizacaoPendente.ShowDialog();
+            DialogResult result = formAtualizacaoPendente.ShowDialog();
+            formAtualizacaoPendente.Dispose();
+            return result;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]

@@ -137,6 +137,9 @@ namespace Vellanex.EvleLin.Apresentacao
             //Esconde a mensagem de erro
             AjustarTamanhoForm("");
 
+            //Esconde a grid de pesquisa de símbolos
+            SimbolsGrid.Visible = false;
+
             //Exibe o minibook do símbolo informado
             ExibirMinibook(SimboloTextBox.Text);
         }

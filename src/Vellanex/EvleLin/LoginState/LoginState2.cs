@@ -79,6 +79,7 @@ namespace Vellanex.EvleLin.LoginState
 		{
 			RegistryKey registryKey = Registry.CurrentUser.CreateSubKey("Software\\VellaNex\\EvleLin\\LastUser");
 			registryKey.SetValue("AutoLogin", false);
+			registryKey.Close();
 		}
 
 		public bool ReadAutoLogin()
@@ -89,6 +90,7 @@ namespace Vellanex.EvleLin.LoginState
 				// A missing key gives null and the exception path returns false.
 				RegistryKey registryKey = Registry.CurrentUser.OpenSubKey("Software\\VellaNex\\EvleLin\\LastUser");
 				result = Convert.ToBoolean(registryKey.GetValue("AutoLogin"));
+				registryKey.Close();
 			}
 			catch (Exception)
 			{
@@ -105,6 +107,7 @@ namespace Vellanex.EvleLin.LoginState
 				// Any missing key or decryption failure yields an empty string.
 				RegistryKey registryKey = Registry.CurrentUser.OpenSubKey("Software\\VellaNex\\EvleLin\\LastUser");
 				result = Kryptto.Instance.DecryptString((string)registryKey.GetValue("User"));
+				registryKey.Close();
 			}
 			catch (Exception)
 			{
@@ -122,6 +125,7 @@ namespace Vellanex.EvleLin.LoginState
 				// empty-string path.
 				RegistryKey registryKey = Registry.CurrentUser.CreateSubKey("Software\\VellaNex\\EvleLin\\LastUser");
 				result = Kryptto.Instance.DecryptString((string)registryKey.GetValue("Psswd", ""));
+				registryKey.Close();
 			}
 			catch (Exception)
 			{
