@@ -22,8 +22,7 @@ namespace MetaStockRealtime
 		private void OnInvalidCredentials()
 		{
 			StatusManager.Instance.RegisterLine(Grupo.Critical, Modulo.MetaStockAdvisor, "Credencial inválida...");
-			bool flag = this.StatusChanged != null;
-			if (flag)
+			if (this.StatusChanged != null)
 			{
 				this.StatusChanged(this, new EventArgs());
 			}
@@ -31,8 +30,7 @@ namespace MetaStockRealtime
 
 		private void RaiseChartUpdate(string symbol, HistoryNeededEvent eventType)
 		{
-			bool flag = this.ChartUpdateRequested != null;
-			if (flag)
+			if (this.ChartUpdateRequested != null)
 			{
 				this.ChartUpdateRequested(symbol, eventType);
 			}
@@ -55,11 +53,9 @@ namespace MetaStockRealtime
 		public void InitializeDde(ISynchronizeInvoke synchronizer)
 		{
 			this.EnsureFeeder();
-			bool flag = !LoginState2.GetInstance().GetAutoLogin();
-			if (flag)
+			if (!LoginState2.GetInstance().GetAutoLogin())
 			{
-				bool flag2 = this.DdeClient == null;
-				if (flag2)
+				if (this.DdeClient == null)
 				{
 					this.CreateDdeClient(synchronizer);
 				}
@@ -74,8 +70,7 @@ namespace MetaStockRealtime
 			}
 			else
 			{
-				bool flag3 = this.DdeClient != null;
-				if (flag3)
+				if (this.DdeClient != null)
 				{
 					StatusManager.Instance.RegisterLine(Grupo.Warning, Modulo.MetaStockAdvisor, "Desativando DDE...");
 					this.DdeClient.IsEnabled = false;
@@ -92,8 +87,7 @@ namespace MetaStockRealtime
 		public RealtimeBridge(ISynchronizeInvoke synchronizer)
 		{
 			this.synchronizer = synchronizer;
-			bool flag = !LoginState2.GetInstance().GetAutoLogin();
-			if (flag)
+			if (!LoginState2.GetInstance().GetAutoLogin())
 			{
 				StatusManager.Instance.ativado = true;
 				this.CreateDdeClient(synchronizer);
@@ -104,8 +98,7 @@ namespace MetaStockRealtime
 			try
 			{
 				HyperServer.Start();
-				bool flag2 = HyperServer.Started();
-				if (flag2)
+				if (HyperServer.Started())
 				{
 					BridgeRegistry.Register(this);
 					HyperServer.OnRequestTicks += this.ForceStartTick;
@@ -134,7 +127,7 @@ namespace MetaStockRealtime
 
 		public void ForceStartTick(string symbol)
 		{
-			StatusManager.Instance.RegisterInternalLog(symbol, "FORCE START TICK " + symbol + "  às " + TimeSpan.FromTicks(DateTime.Now.TimeOfDay.Ticks).ToString());
+			StatusManager.Instance.RegisterInternalLog(symbol, "FORCE START TICK " + symbol + "  às " + DateTime.Now.TimeOfDay.ToString());
 			this.StartSymbol(symbol, true);
 		}
 
@@ -143,10 +136,9 @@ namespace MetaStockRealtime
 		/// </summary>
 		public void ForceStopTick(string symbol)
 		{
-			bool flag = !this.Advisor.Symbols.Contains(symbol);
-			if (flag)
+			if (!this.Advisor.Symbols.Contains(symbol))
 			{
-				StatusManager.Instance.RegisterInternalLog(symbol, "FORCE STOP TICK " + symbol + "  às " + TimeSpan.FromTicks(DateTime.Now.TimeOfDay.Ticks).ToString());
+				StatusManager.Instance.RegisterInternalLog(symbol, "FORCE STOP TICK " + symbol + "  às " + DateTime.Now.TimeOfDay.ToString());
 				this.StopSymbol(symbol, true);
 			}
 		}
@@ -155,8 +147,7 @@ namespace MetaStockRealtime
 		{
 			string result = "http://delivery.example";
 			string environmentVariable = Environment.GetEnvironmentVariable("TZMSREALTIMEURL");
-			bool flag = !string.IsNullOrEmpty(environmentVariable);
-			if (flag)
+			if (!string.IsNullOrEmpty(environmentVariable))
 			{
 				result = environmentVariable;
 			}
@@ -169,8 +160,7 @@ namespace MetaStockRealtime
 		/// </summary>
 		private void EnsureFeeder()
 		{
-			bool flag = this.Feeder == null;
-			if (flag)
+			if (this.Feeder == null)
 			{
 				this.Feeder = new VellanexFeeder();
 				this.Feeder.OnStatusChange += this.OnFeederStatusChange;
@@ -180,8 +170,7 @@ namespace MetaStockRealtime
 			}
 			else
 			{
-				bool flag2 = !LoginState2.GetInstance().GetAutoLogin();
-				if (flag2)
+				if (!LoginState2.GetInstance().GetAutoLogin())
 				{
 					HTTPClient.StartRealtime();
 				}
@@ -194,22 +183,18 @@ namespace MetaStockRealtime
 		/// </summary>
 		private void OnFeederStatusChange(HTTPClient.RealtimeConnectionStatus status, HttpStatusCode statusCode, string message)
 		{
-			bool flag = status == HTTPClient.RealtimeConnectionStatus.ok;
-			if (flag)
+			if (status == HTTPClient.RealtimeConnectionStatus.ok)
 			{
-				bool flag2 = LoginState2.GetInstance().GetRememberPassword();
-				if (flag2)
+				if (LoginState2.GetInstance().GetRememberPassword())
 				{
 					LoginState2.GetInstance().SetRememberPassword(false);
 				}
 			}
 			else
 			{
-				bool flag3 = status == HTTPClient.RealtimeConnectionStatus.notfound;
-				if (flag3)
+				if (status == HTTPClient.RealtimeConnectionStatus.notfound)
 				{
-					bool flag4 = !LoginState2.GetInstance().GetRememberPassword();
-					if (flag4)
+					if (!LoginState2.GetInstance().GetRememberPassword())
 					{
 						LoginState2.GetInstance().SetRememberPassword(true);
 					}
@@ -217,8 +202,7 @@ namespace MetaStockRealtime
 				}
 				else
 				{
-					bool flag5 = status == HTTPClient.RealtimeConnectionStatus.denied;
-					if (flag5)
+					if (status == HTTPClient.RealtimeConnectionStatus.denied)
 					{
 						this.OnInvalidCredentials();
 					}
@@ -232,8 +216,7 @@ namespace MetaStockRealtime
 			HTTPClient.Tick tick = this.Feeder.SafeDequeue();
 			// Ticks with status "H" or type Ultimo go straight to the advisor, skipping the
 			// running, auction and TickRegistry checks and never reaching HyperServer.
-			bool flag = tick.Status == "H" || tick.Type == HTTPClient.TickType.Ultimo;
-			if (flag)
+			if (tick.Status == "H" || tick.Type == HTTPClient.TickType.Ultimo)
 			{
 				this.AdviseTick(tick);
 			}
@@ -242,11 +225,9 @@ namespace MetaStockRealtime
 				DateTime timestamp = tick.Timestamp;
 				// Web ticks are processed only when auto-login is off. Otherwise they are dequeued
 				// and discarded with a log line.
-				bool flag2 = !LoginState2.GetInstance().GetAutoLogin();
-				if (flag2)
+				if (!LoginState2.GetInstance().GetAutoLogin())
 				{
-					bool flag3 = this.Feeder.IsStockRunning(tick.Stock);
-					if (flag3)
+					if (this.Feeder.IsStockRunning(tick.Stock))
 					{
 						StatusManager.Instance.RegisterInternalLog(tick.Stock, string.Concat(new string[]
 						{
@@ -259,10 +240,9 @@ namespace MetaStockRealtime
 							"   ",
 							tick.TradeVolume.ToString(),
 							") às ",
-							TimeSpan.FromTicks(DateTime.Now.TimeOfDay.Ticks).ToString()
+							DateTime.Now.TimeOfDay.ToString()
 						}));
-						bool flag4 = tick.Status.Equals("L");
-						if (flag4)
+						if (tick.Status.Equals("L"))
 						{
 							StatusManager.Instance.RegisterInternalLog(tick.Stock, string.Concat(new string[]
 							{
@@ -275,18 +255,16 @@ namespace MetaStockRealtime
 								"   ",
 								tick.TradeVolume.ToString(),
 								"   às ",
-								TimeSpan.FromTicks(DateTime.Now.TimeOfDay.Ticks).ToString()
+								DateTime.Now.TimeOfDay.ToString()
 							}));
 							// The auction chart update fires only once per symbol per calendar
 							// day. Later auction ticks with the same date only refresh the stored
 							// date.
-							bool flag5 = !this.auctionDates.ContainsKey(tick.Stock) || this.auctionDates[tick.Stock] != timestamp.Date;
-							if (flag5)
+							if (!this.auctionDates.ContainsKey(tick.Stock) || this.auctionDates[tick.Stock] != timestamp.Date)
 							{
 								this.RaiseChartUpdate(tick.Stock, HistoryNeededEvent.Auction);
 							}
-							bool flag6 = !this.auctionDates.ContainsKey(tick.Stock);
-							if (flag6)
+							if (!this.auctionDates.ContainsKey(tick.Stock))
 							{
 								this.auctionDates.Add(tick.Stock, timestamp.Date);
 							}
@@ -305,8 +283,7 @@ namespace MetaStockRealtime
 							// after-market ("A") and after-hours ("1") ticks also need their
 							// setting enabled. Every result is still logged.
 							TickCheck check = TickRegistry.CheckTick(tick);
-							bool flag9 = check == TickCheck.Put && (useAfterMarket || !isAfterMarket) && (useAfterHours || !isAfterHours);
-							if (flag9)
+							if (check == TickCheck.Put && (useAfterMarket || !isAfterMarket) && (useAfterHours || !isAfterHours))
 							{
 								this.SendTick(tick);
 							}
@@ -322,7 +299,7 @@ namespace MetaStockRealtime
 								"   ",
 								tick.TradeVolume.ToString(),
 								"   às ",
-								TimeSpan.FromTicks(DateTime.Now.TimeOfDay.Ticks).ToString()
+								DateTime.Now.TimeOfDay.ToString()
 							}));
 						}
 					}
@@ -340,7 +317,7 @@ namespace MetaStockRealtime
 						"   ",
 						tick.TradeVolume.ToString(),
 						"   às ",
-						TimeSpan.FromTicks(DateTime.Now.TimeOfDay.Ticks).ToString()
+						DateTime.Now.TimeOfDay.ToString()
 					}));
 				}
 			}
@@ -352,8 +329,7 @@ namespace MetaStockRealtime
 		/// </summary>
 		private void SendTick(HTTPClient.Tick tick)
 		{
-			bool invokeRequired = this.synchronizer.InvokeRequired;
-			if (invokeRequired)
+			if (this.synchronizer.InvokeRequired)
 			{
 				this.synchronizer.Invoke(new RealtimeBridge.TickSender(this.SendTick), new object[]
 				{
@@ -364,8 +340,7 @@ namespace MetaStockRealtime
 			{
 				// This repeats the filter in OnNewTick because DDE quotes also arrive here. Their
 				// status " " always passes it.
-				bool flag = tick.Status != "H" && tick.Type != HTTPClient.TickType.Ultimo;
-				if (flag)
+				if (tick.Status != "H" && tick.Type != HTTPClient.TickType.Ultimo)
 				{
 					HyperServer.MSAREALTIMEDATA msarealtimedata = default(HyperServer.MSAREALTIMEDATA);
 					msarealtimedata.DT = HyperServer.ConvertDateTimeForRealtime(tick.Timestamp);
@@ -386,8 +361,7 @@ namespace MetaStockRealtime
 
 		private void AdviseTick(HTTPClient.Tick tick)
 		{
-			bool flag = this.Advisor != null;
-			if (flag)
+			if (this.Advisor != null)
 			{
 				this.Advisor.Advise(tick);
 			}
@@ -435,8 +409,7 @@ namespace MetaStockRealtime
 			try
 			{
 				StatusManager.Instance.RegisterLine(Grupo.Warning, Modulo.MetaStockAdvisor, "Abrindo configuração...");
-				bool flag = LoginState2.GetInstance().GetAutoLogin();
-				if (flag)
+				if (LoginState2.GetInstance().GetAutoLogin())
 				{
 					FormConfig.Execute();
 				}
@@ -476,39 +449,29 @@ namespace MetaStockRealtime
 		/// </summary>
 		public static uint ScaleVolume(SimbolosRow row, long quantity, decimal financialVolume)
 		{
-			bool flag = row != null && row.Mercado.ToUpper().Contains("NDICE");
-			bool flag2 = flag && Configuracoes.LoadIndexVolumeType().Equals("VFT", StringComparison.CurrentCultureIgnoreCase);
-			bool flag3 = flag || (row != null && !row.IsPorMilNull() && row.PorMil);
-			int num = flag3 ? 1000 : 1;
-			uint num2 = 0U;
-			uint num3 = 0U;
+			bool isIndex = row != null && row.Mercado.ToUpper().Contains("NDICE");
+			bool useFinancial = isIndex && Configuracoes.LoadIndexVolumeType().Equals("VFT", StringComparison.CurrentCultureIgnoreCase);
+			bool porMil = isIndex || (row != null && !row.IsPorMilNull() && row.PorMil);
+			int divideFactor = porMil ? 1000 : 1;
+			uint financial = 0U;
+			uint volume = 0U;
 			// A negative value or one above uint.MaxValue throws, and the empty catch leaves that
 			// volume at 0 rather than failing the tick.
 			try
 			{
-				num3 = Convert.ToUInt32(Convert.ToInt64(quantity) / num);
+				volume = Convert.ToUInt32(quantity / divideFactor);
 			}
 			catch
 			{
 			}
 			try
 			{
-				num2 = Convert.ToUInt32(financialVolume / num);
+				financial = Convert.ToUInt32(financialVolume / divideFactor);
 			}
 			catch
 			{
 			}
-			bool flag6 = flag2;
-			uint result;
-			if (flag6)
-			{
-				result = num2;
-			}
-			else
-			{
-				result = num3;
-			}
-			return result;
+			return useFinancial ? financial : volume;
 		}
 
 		/// <summary>
@@ -520,18 +483,16 @@ namespace MetaStockRealtime
 		{
 			try
 			{
-				long u = 0L;
+				long lastOrder = 0L;
 				// Only the date part is compared with DateTime.Today.
-				DateTime dateTime = new DateTime(lastTime.Year, lastTime.Month, lastTime.Day);
-				bool flag = dateTime == DateTime.Today;
-				if (flag)
+				DateTime lastDate = new DateTime(lastTime.Year, lastTime.Month, lastTime.Day);
+				if (lastDate == DateTime.Today)
 				{
-					u = quantity;
+					lastOrder = quantity;
 				}
-				TickRegistry.RecordTick(symbol, u, lastTime);
-				this.Feeder.ResumeFeed(symbol, u);
-				bool flag2 = this.DdeClient != null;
-				if (flag2)
+				TickRegistry.RecordTick(symbol, lastOrder, lastTime);
+				this.Feeder.ResumeFeed(symbol, lastOrder);
+				if (this.DdeClient != null)
 				{
 					this.DdeClient.Subscribe(symbol);
 				}
@@ -548,8 +509,7 @@ namespace MetaStockRealtime
 
 		private void StartSymbol(string symbol, bool force)
 		{
-			bool flag = this.Feeder.ForceStartTick(symbol);
-			if (flag)
+			if (this.Feeder.ForceStartTick(symbol))
 			{
 				StatusManager.Instance.RegisterLine(Grupo.Warning, Modulo.MetaStockAdvisor, "Registrando " + symbol + " no realtime...");
 			}
@@ -557,8 +517,7 @@ namespace MetaStockRealtime
 			{
 				StatusManager.Instance.RegisterLine(Grupo.Warning, Modulo.MetaStockAdvisor, "Registrando " + symbol + " com delay...");
 			}
-			bool flag2 = this.DdeClient != null;
-			if (flag2)
+			if (this.DdeClient != null)
 			{
 				this.DdeClient.Subscribe(symbol);
 			}
@@ -571,8 +530,7 @@ namespace MetaStockRealtime
 		private void StopSymbol(string symbol, bool force)
 		{
 			this.Feeder.PauseFeed(symbol);
-			bool flag = this.DdeClient != null;
-			if (flag)
+			if (this.DdeClient != null)
 			{
 				this.DdeClient.Unsubscribe(symbol);
 			}
@@ -584,22 +542,19 @@ namespace MetaStockRealtime
 			{
 				StatusManager.Instance.RegisterLine(Grupo.Warning, Modulo.MetaStockAdvisor, "Configurando Periodicidade default...");
 				RegistryKey registryKey = Registry.CurrentUser.OpenSubKey("Software\\Equis");
-				bool flag = registryKey != null;
-				if (flag)
+				if (registryKey != null)
 				{
 					string[] subKeyNames = registryKey.GetSubKeyNames();
-					foreach (string text in subKeyNames)
+					foreach (string keyName in subKeyNames)
 					{
-						bool flag2 = text.StartsWith("MetaStock Pro", StringComparison.CurrentCultureIgnoreCase);
-						if (flag2)
+						if (keyName.StartsWith("MetaStock Pro", StringComparison.CurrentCultureIgnoreCase))
 						{
-							RegistryKey registryKey2 = Registry.CurrentUser.CreateSubKey("Software\\Equis\\" + text + "\\OpenFileData");
-							bool flag3 = registryKey2 != null;
-							if (flag3)
+							RegistryKey openFileDataKey = Registry.CurrentUser.CreateSubKey("Software\\Equis\\" + keyName + "\\OpenFileData");
+							if (openFileDataKey != null)
 							{
-								registryKey2.SetValue("Interval", 1);
-								registryKey2.SetValue("Periodicity", 73);
-								registryKey2.Close();
+								openFileDataKey.SetValue("Interval", 1);
+								openFileDataKey.SetValue("Periodicity", 73);
+								openFileDataKey.Close();
 							}
 						}
 					}
@@ -621,23 +576,20 @@ namespace MetaStockRealtime
 				// DAL key to set.
 				Registry.CurrentUser.CreateSubKey("Software\\Equis\\DAL 9.0").Close();
 				RegistryKey registryKey = Registry.CurrentUser.OpenSubKey("Software\\Equis");
-				bool flag = registryKey != null;
-				if (flag)
+				if (registryKey != null)
 				{
 					string[] subKeyNames = registryKey.GetSubKeyNames();
-					foreach (string text in subKeyNames)
+					foreach (string keyName in subKeyNames)
 					{
-						bool flag2 = text.StartsWith("DAL", StringComparison.CurrentCultureIgnoreCase);
-						if (flag2)
+						if (keyName.StartsWith("DAL", StringComparison.CurrentCultureIgnoreCase))
 						{
-							RegistryKey registryKey2 = Registry.CurrentUser.CreateSubKey("Software\\Equis\\" + text + "\\eSignal");
-							bool flag3 = registryKey2 != null;
-							if (flag3)
+							RegistryKey eSignalKey = Registry.CurrentUser.CreateSubKey("Software\\Equis\\" + keyName + "\\eSignal");
+							if (eSignalKey != null)
 							{
 								// Setting the cache entries to 0 is applied to every DAL* version
 								// present.
-								registryKey2.SetValue("Max Cache Entries", 0);
-								registryKey2.Close();
+								eSignalKey.SetValue("Max Cache Entries", 0);
+								eSignalKey.Close();
 							}
 						}
 					}
@@ -656,25 +608,22 @@ namespace MetaStockRealtime
 			{
 				StatusManager.Instance.RegisterLine(Grupo.Warning, Modulo.MetaStockAdvisor, "Configurando RealTime Data...");
 				RegistryKey registryKey = Registry.CurrentUser.OpenSubKey("Software\\Equis");
-				bool flag = registryKey != null;
-				if (flag)
+				if (registryKey != null)
 				{
 					string[] subKeyNames = registryKey.GetSubKeyNames();
-					foreach (string text in subKeyNames)
+					foreach (string keyName in subKeyNames)
 					{
-						bool flag2 = text.StartsWith("Realtime Server", StringComparison.CurrentCultureIgnoreCase);
-						if (flag2)
+						if (keyName.StartsWith("Realtime Server", StringComparison.CurrentCultureIgnoreCase))
 						{
-							RegistryKey registryKey2 = Registry.CurrentUser.CreateSubKey("Software\\Equis\\" + text);
-							bool flag3 = registryKey2 != null;
-							if (flag3)
+							RegistryKey realtimeKey = Registry.CurrentUser.CreateSubKey("Software\\Equis\\" + keyName);
+							if (realtimeKey != null)
 							{
-								registryKey2.SetValue("OverrideVendorTime", 0);
-								registryKey2.SetValue("RealtimeIntervalLagMinutes", 30);
-								registryKey2.SetValue("OffsetVendorHours", 0);
-								registryKey2.SetValue("OffsetVendorTimeFlag", 0);
-								registryKey2.SetValue("ResponseTimeout", 120);
-								registryKey2.Close();
+								realtimeKey.SetValue("OverrideVendorTime", 0);
+								realtimeKey.SetValue("RealtimeIntervalLagMinutes", 30);
+								realtimeKey.SetValue("OffsetVendorHours", 0);
+								realtimeKey.SetValue("OffsetVendorTimeFlag", 0);
+								realtimeKey.SetValue("ResponseTimeout", 120);
+								realtimeKey.Close();
 							}
 						}
 					}
@@ -694,30 +643,26 @@ namespace MetaStockRealtime
 		/// </summary>
 		private List<string> GetDownloaderFolders()
 		{
-			List<string> list = new List<string>();
+			List<string> folders = new List<string>();
 			try
 			{
 				RegistryKey registryKey = Registry.CurrentUser.OpenSubKey("Software\\Equis");
-				bool flag = registryKey != null;
-				if (flag)
+				if (registryKey != null)
 				{
 					string[] subKeyNames = registryKey.GetSubKeyNames();
-					foreach (string text in subKeyNames)
+					foreach (string keyName in subKeyNames)
 					{
-						bool flag2 = text.StartsWith("MetaStock", StringComparison.CurrentCultureIgnoreCase);
-						if (flag2)
+						if (keyName.StartsWith("MetaStock", StringComparison.CurrentCultureIgnoreCase))
 						{
-							RegistryKey registryKey2 = Registry.CurrentUser.OpenSubKey("Software\\Equis\\" + text + "\\File Paths");
-							bool flag3 = registryKey2 != null;
-							if (flag3)
+							RegistryKey filePathsKey = Registry.CurrentUser.OpenSubKey("Software\\Equis\\" + keyName + "\\File Paths");
+							if (filePathsKey != null)
 							{
-								object value = registryKey2.GetValue("DownLoader");
-								bool flag4 = value != null;
-								if (flag4)
+								object value = filePathsKey.GetValue("DownLoader");
+								if (value != null)
 								{
-									list.Add(value.ToString() + "\\");
+									folders.Add(value.ToString() + "\\");
 								}
-								registryKey2.Close();
+								filePathsKey.Close();
 							}
 						}
 					}
@@ -728,7 +673,7 @@ namespace MetaStockRealtime
 			{
 				StatusManager.Instance.RegisterLine(Grupo.Critical, Modulo.MetaStockAdvisor, "Erro ao obter parâmetros de configuração do MetaStock.");
 			}
-			return list;
+			return folders;
 		}
 
 		/// <summary>
@@ -738,40 +683,38 @@ namespace MetaStockRealtime
 		/// </summary>
 		private void WriteSymbolFiles(SymbolStore store)
 		{
-			List<string> list = this.GetDownloaderFolders();
-			List<string> list2 = store.GetGroups();
-			foreach (string path in list)
+			List<string> folders = this.GetDownloaderFolders();
+			List<string> groups = store.GetGroups();
+			foreach (string folder in folders)
 			{
-				if (!Directory.Exists(path))
+				if (!Directory.Exists(folder))
 				{
 					continue;
 				}
-				File.Delete(path + string.Format(SymbolFileFormat, "DDE"));
-				List<string> list3 = new List<string>(Directory.GetFiles(path, string.Format(SymbolFileFormat, "*")));
-				foreach (string path2 in list3)
+				File.Delete(folder + string.Format(SymbolFileFormat, "DDE"));
+				List<string> oldFiles = new List<string>(Directory.GetFiles(folder, string.Format(SymbolFileFormat, "*")));
+				foreach (string oldFile in oldFiles)
 				{
-					File.Delete(path2);
+					File.Delete(oldFile);
 				}
 			}
-			foreach (string text in list2)
+			foreach (string group in groups)
 			{
-				SimbolosRow[] array = store.GetSymbols(text);
+				SimbolosRow[] symbols = store.GetSymbols(group);
 				StringWriter stringWriter = new StringWriter();
-				foreach (SimbolosRow simbolosRow in array)
+				foreach (SimbolosRow simbolosRow in symbols)
 				{
 					// Each line is "Name (Symbol),Symbol,Exchange,,0000,0000".
-					stringWriter.WriteLine(simbolosRow.Nome.Trim() + " (" + simbolosRow.Ativo.Trim() + ")," + simbolosRow.Ativo.Trim() + "," + simbolosRow.Bolsa.Trim() + ",,0000,0000");
+					stringWriter.WriteLine(simbolosRow.Nome.Trim() + " (" + simbolosRow.Ativo.Trim() + ")," + simbolosRow.Ativo.Trim() + "," + simbolosRow.Bolsa.Trim() + "," + SymbolLineSuffix);
 				}
-				string text2 = stringWriter.ToString();
-				bool flag = text2 != null && text2 != "";
-				if (flag)
+				string content = stringWriter.ToString();
+				if (content != null && content != "")
 				{
-					foreach (string text3 in list)
+					foreach (string folder in folders)
 					{
-						bool flag2 = Directory.Exists(text3);
-						if (flag2)
+						if (Directory.Exists(folder))
 						{
-							File.WriteAllText(text3 + string.Format(SymbolFileFormat, text.Trim()), text2);
+							File.WriteAllText(folder + string.Format(SymbolFileFormat, group.Trim()), content);
 						}
 					}
 				}
@@ -789,22 +732,21 @@ namespace MetaStockRealtime
 			try
 			{
 				FileStream fileStream = new FileStream(fileName, FileMode.Open, FileAccess.Read);
-				byte[] array = new byte[12];
-				fileStream.Read(array, 0, 4);
+				byte[] header = new byte[12];
+				fileStream.Read(header, 0, 4);
 				fileStream.Close();
-				string text = Path.ChangeExtension(fileName, "old");
-				bool flag = !File.Exists(text);
-				if (flag)
+				string oldFileName = Path.ChangeExtension(fileName, "old");
+				if (!File.Exists(oldFileName))
 				{
-					File.Move(fileName, text);
+					File.Move(fileName, oldFileName);
 				}
 				else
 				{
 					File.Delete(fileName);
 				}
-				FileStream fileStream2 = new FileStream(fileName, FileMode.OpenOrCreate, FileAccess.Write);
-				fileStream2.Write(array, 0, array.Length);
-				fileStream2.Close();
+				FileStream newFile = new FileStream(fileName, FileMode.OpenOrCreate, FileAccess.Write);
+				newFile.Write(header, 0, header.Length);
+				newFile.Close();
 				result = true;
 			}
 			catch
@@ -823,11 +765,10 @@ namespace MetaStockRealtime
 			bool result;
 			try
 			{
-				string text = Path.ChangeExtension(fileName, "old");
-				bool flag = !File.Exists(text);
-				if (flag)
+				string oldFileName = Path.ChangeExtension(fileName, "old");
+				if (!File.Exists(oldFileName))
 				{
-					File.Move(fileName, text);
+					File.Move(fileName, oldFileName);
 				}
 				else
 				{
@@ -851,13 +792,13 @@ namespace MetaStockRealtime
 		{
 			foreach (string path in folders)
 			{
-				string[] files = Directory.GetFiles(path, "SymbolDatabase*.dta");
-				foreach (string databaseFile in files)
+				string[] databaseFiles = Directory.GetFiles(path, "SymbolDatabase*.dta");
+				foreach (string databaseFile in databaseFiles)
 				{
 					this.ResetSymbolDatabase(databaseFile);
 				}
-				string[] files2 = Directory.GetFiles(path, "SectorsAndIndustries*.xml");
-				foreach (string sectorsFile in files2)
+				string[] sectorsFiles = Directory.GetFiles(path, "SectorsAndIndustries*.xml");
+				foreach (string sectorsFile in sectorsFiles)
 				{
 					this.ResetSectorsFile(sectorsFile);
 				}
@@ -872,13 +813,11 @@ namespace MetaStockRealtime
 		{
 			HyperServer.OnRequestTicks -= this.ForceStartTick;
 			HyperServer.OnCancelTicks -= this.ForceStopTick;
-			bool flag = this.Feeder != null;
-			if (flag)
+			if (this.Feeder != null)
 			{
 				this.Feeder.StopAll();
 			}
-			bool flag2 = this.DdeClient != null;
-			if (flag2)
+			if (this.DdeClient != null)
 			{
 				this.DdeClient.Dispose();
 			}
