@@ -21,8 +21,8 @@ namespace BarLoading
             {
                 CacheProvider cacheProvider = new CacheProvider(Configuracoes.CacheDir());
                 List<HTTPClient.Bar> bars = cacheProvider.Load(symbol, interval);
-                List<HTTPClient.Bar> InnerListLeft = new List<HTTPClient.Bar>();
-                List<HTTPClient.Bar> InnerListRight = new List<HTTPClient.Bar>();
+                List<HTTPClient.Bar> leftBars = new List<HTTPClient.Bar>();
+                List<HTTPClient.Bar> rightBars = new List<HTTPClient.Bar>();
                 CacheResponse cacheResponse = cacheProvider.GetBoundaries(bars);
                 // With auto-login on, no server request is made and only cached bars are merged
                 // and cropped.
@@ -36,39 +36,39 @@ namespace BarLoading
                         {
                             if (cacheResponse.Start > start)
                             {
-                                InnerListLeft = new List<HTTPClient.Bar>(HTTPClient.GetHistory(symbol, start, cacheResponse.Start, interval, 0, true));
+                                leftBars = new List<HTTPClient.Bar>(HTTPClient.GetHistory(symbol, start, cacheResponse.Start, interval, 0, true));
                             }
 
-                            DateTime InnerTime = cacheResponse.End;
+                            DateTime rightStart = cacheResponse.End;
 
                             // With two or more cached bars the right-hand request begins at the
                             // second cached bar's date instead of the cache end, so that span is
                             // fetched again from the server.
                             if (cacheResponse.Bars > 1)
                             {
-                                InnerTime = bars[1].Date; 
+                                rightStart = bars[1].Date; 
                             }
 
                             if (cacheResponse.End < end)
                             {
-                                InnerListRight = new List<HTTPClient.Bar>(HTTPClient.GetHistory(symbol, InnerTime, end, interval, 0, true));
+                                rightBars = new List<HTTPClient.Bar>(HTTPClient.GetHistory(symbol, rightStart, end, interval, 0, true));
                             }
                             else
                             {
                                 // When the cache already reaches past end, the right-hand request
                                 // stops at the cache end and passes 2 instead of 0 in the fifth
                                 // argument.
-                                InnerListRight = new List<HTTPClient.Bar>(HTTPClient.GetHistory(symbol, InnerTime, cacheResponse.End, interval, 2, true));
+                                rightBars = new List<HTTPClient.Bar>(HTTPClient.GetHistory(symbol, rightStart, cacheResponse.End, interval, 2, true));
                             }
                         }
                         else
                         {
-                            InnerListLeft = new List<HTTPClient.Bar>(HTTPClient.GetHistory(symbol, start, end, interval, 0, true));
+                            leftBars = new List<HTTPClient.Bar>(HTTPClient.GetHistory(symbol, start, end, interval, 0, true));
                         }
                     }
                 }
 
-                cacheProvider.Merge(InnerListLeft, InnerListRight, bars, symbol, interval);
+                cacheProvider.Merge(leftBars, rightBars, bars, symbol, interval);
                 // Cropping runs after merging so fetched bars outside start..end are trimmed too.
                 cacheProvider.OuterCrop(bars, start, end);
 

@@ -11,7 +11,7 @@ namespace HistoryFeed
 {
     class HistoryRequest
     {
-        private static MetaStockRealtime.RealtimeBridge DDEmgr;
+        private static MetaStockRealtime.RealtimeBridge bridge;
         
         public int RequestId;
         public string Symbol;
@@ -21,9 +21,9 @@ namespace HistoryFeed
 
         public List<HTTPClient.Bar> Bars;
         
-        public static void Attach(MetaStockRealtime.RealtimeBridge ddeS)
+        public static void Attach(MetaStockRealtime.RealtimeBridge realtimeBridge)
         {
-            DDEmgr = ddeS;
+            bridge = realtimeBridge;
             // The history handler is subscribed only if HyperServer is already started when Attach
             // runs.
             if (HyperServer.Started())
@@ -39,7 +39,7 @@ namespace HistoryFeed
             
             // The feed is paused here, before queuing the work, and ProcessRequest resumes it as
             // its last step once the bars are sent (ProcessRequestCallback, when it fails).
-            DDEmgr.Feeder.PauseFeed(Ativo);
+            bridge.Feeder.PauseFeed(Ativo);
 
             StatusManager.Instance.RegisterLine(Grupo.Log, Modulo.MetaStockAdvisor, "Requisição: " + Ativo + " " + DateTime.FromOADate(DateStart).ToShortDateString() + " até " + DateTime.FromOADate(DateEnd).ToShortDateString());
             
@@ -49,31 +49,31 @@ namespace HistoryFeed
 
         private static void ProcessRequest(int requestId, string Ativo, int AdjType, double DateStart, double DateEnd, DateTime dtRecebimento)
         {
-            HistoryRequest package = new HistoryRequest();
-                    package.RequestId = requestId;
-                    package.Symbol = Ativo;
-                    package.StartDate = DateStart;
-                    package.EndDate = DateEnd;
-                    package.Periodicity = AdjType;
+            HistoryRequest request = new HistoryRequest();
+                    request.RequestId = requestId;
+                    request.Symbol = Ativo;
+                    request.StartDate = DateStart;
+                    request.EndDate = DateEnd;
+                    request.Periodicity = AdjType;
 
-                    package.LoadBars();
+                    request.LoadBars();
 
 
                     List<HyperServer.MSAHISTORYDATA> arBars = new List<HyperServer.MSAHISTORYDATA>();
 
                     DateTime Atual = DateTime.FromOADate(DateStart);
-                    if (package.Bars.Count > 0)
+                    if (request.Bars.Count > 0)
                     {
                         Boolean UseAfterMarket = Configuracoes.LoadUseAfterMarket();
                         if (!UseAfterMarket)
                         {
                             // Iterates backwards so RemoveAt does not shift bars that are still
                             // unchecked.
-                            for (int i = package.Bars.Count - 1; i >= 0; i--)
+                            for (int i = request.Bars.Count - 1; i >= 0; i--)
                             {
-                                if (package.Bars[i].Status.Contains("A"))
+                                if (request.Bars[i].Status.Contains("A"))
                                 {
-                                    package.Bars.RemoveAt(i);
+                                    request.Bars.RemoveAt(i);
                                 }
                             }
                         }
@@ -83,7 +83,7 @@ namespace HistoryFeed
 
                         // MinValue when every bar was filtered out, so the loop never runs and an
                         // empty history is sent.
-                        DateTime SubData = (package.Bars.Count > 0) ? DateTime.FromOADate(package.Bars[t].Date.ToOADate()) : DateTime.MinValue;
+                        DateTime barDate = (request.Bars.Count > 0) ? DateTime.FromOADate(request.Bars[t].Date.ToOADate()) : DateTime.MinValue;
 
                         
                         WSDataSet.SimbolosRow dr = SymbolCatalog.SymbolStore.Simbolos.FindByAtivo(Ativo);
@@ -98,23 +98,23 @@ namespace HistoryFeed
 
                         // Walks Bars from index 0 and stops at the first bar not later than the
                         // requested start, or at the end of the list via the MinValue sentinel.
-                        while (SubData > Atual)
+                        while (barDate > Atual)
                         {
                             HyperServer.MSAHISTORYDATA tmpBar = new HyperServer.MSAHISTORYDATA();
-                            tmpBar.DT = HyperServer.ConvertDateTimeForHistory(SubData);
-                            tmpBar.High = Convert.ToDouble(package.Bars[t].High);
-                            tmpBar.Low = Convert.ToDouble(package.Bars[t].Low);
-                            tmpBar.Open = Convert.ToDouble(package.Bars[t].Open);
-                            tmpBar.Close = Convert.ToDouble(package.Bars[t].Close);
+                            tmpBar.DT = HyperServer.ConvertDateTimeForHistory(barDate);
+                            tmpBar.High = Convert.ToDouble(request.Bars[t].High);
+                            tmpBar.Low = Convert.ToDouble(request.Bars[t].Low);
+                            tmpBar.Open = Convert.ToDouble(request.Bars[t].Open);
+                            tmpBar.Close = Convert.ToDouble(request.Bars[t].Close);
                             // If the conversion throws, Volume is left unset and the bar is still
                             // added.
                             try
                             {
                                 decimal vol = 0;
                                 if(fin){
-                                    vol = package.Bars[t].FinVolume;
+                                    vol = request.Bars[t].FinVolume;
                                 }else{
-                                    vol = package.Bars[t].Volume;
+                                    vol = request.Bars[t].Volume;
                                 }
 
                                 if (vol < 0)
@@ -135,15 +135,15 @@ namespace HistoryFeed
 
                             arBars.Add(tmpBar);
                             t++;
-                            if (t < package.Bars.Count)
+                            if (t < request.Bars.Count)
                             {
-                                SubData = DateTime.FromOADate(package.Bars[t].Date.ToOADate());
+                                barDate = DateTime.FromOADate(request.Bars[t].Date.ToOADate());
                             }
                             else
                             {
-                                SubData = DateTime.MinValue;
+                                barDate = DateTime.MinValue;
                             }
-                            if (!(SubData > Atual))
+                            if (!(barDate > Atual))
                             {
                                 Console.WriteLine("1");
                             }
@@ -153,7 +153,7 @@ namespace HistoryFeed
                     HyperServer.MSAHISTORYDATA[] hist = arBars.ToArray();
                     TimeSpan tsProcessado = DateTime.Now - dtRecebimento;
 
-                    int Result = HyperServer.HandleHistory(package.RequestId, hist, hist.Length);
+                    int Result = HyperServer.HandleHistory(request.RequestId, hist, hist.Length);
 
                     // A failed send is logged, but the feed is still resumed below.
                     if (Result != 0)
@@ -167,21 +167,21 @@ namespace HistoryFeed
 
                     // With no bars, resume uses DateTime.MinValue converted to UTC and zero
                     // trades; otherwise Bars[0] after after-hours filtering.
-                    DateTime dtr = TimezoneHandler.ToUTC(HyperServer.TimezoneName, DateTime.MinValue);
-                    long ntds = 0;
-                    if (package.Bars.Count > 0)
+                    DateTime resumeTime = TimezoneHandler.ToUTC(HyperServer.TimezoneName, DateTime.MinValue);
+                    long trades = 0;
+                    if (request.Bars.Count > 0)
                     {
-                        dtr = package.Bars[0].Date;
-                        ntds = package.Bars[0].Trades;
+                        resumeTime = request.Bars[0].Date;
+                        trades = request.Bars[0].Trades;
                     }
 
-                    DDEmgr.ResumeSymbol(Ativo, dtr, ntds);
+                    bridge.ResumeSymbol(Ativo, resumeTime, trades);
 
         }
 
         public void LoadBars()
         {
-            List<HTTPClient.Bar> _DATA = null;
+            List<HTTPClient.Bar> bars = null;
             DateTime DTStart = DateTime.FromOADate(StartDate);
             DateTime DTEnd = DateTime.FromOADate(EndDate);
             try
@@ -191,20 +191,20 @@ namespace HistoryFeed
                 DataRow[] feedData = SymbolCatalog.SymbolStore.Simbolos.Select("Ativo='" + (Symbol ?? "").Replace("'", "''") + "'");
                 Boolean feedFound = (feedData != null && feedData.Length > 0);
 
-                BarLoading.BarLoader queryingTWS = new BarLoading.BarLoader();
-                _DATA = queryingTWS.LoadBars(Symbol, DTStart, DTEnd, Periodicity, feedFound);
+                BarLoading.BarLoader loader = new BarLoading.BarLoader();
+                bars = loader.LoadBars(Symbol, DTStart, DTEnd, Periodicity, feedFound);
             }
             catch (Exception error)
             {
                 // On any loader failure Bars becomes an empty list, so the caller sends zero bars
                 // and still resumes the feed.
-                _DATA = new List<HTTPClient.Bar>();
+                bars = new List<HTTPClient.Bar>();
 
                 StatusManager.Instance.RegisterLine(Grupo.Error, Modulo.MetaStockAdvisor, Symbol + " Erro ao informar (" + DTStart.ToString() + " -> " + DTEnd.ToString() + "): " + error.ToString() + " -> " + error.Message);
             }
             finally
             {
-                Bars = _DATA;
+                Bars = bars;
             }
         }
 
@@ -225,7 +225,7 @@ namespace HistoryFeed
             catch (Exception error)
             {
                 StatusManager.Instance.RegisterLine(Grupo.Error, Modulo.MetaStockAdvisor, Ativo + " Erro ao processar histórico: " + error.Message);
-                DDEmgr.ResumeSymbol(Ativo, DateTime.MinValue, 0);
+                bridge.ResumeSymbol(Ativo, DateTime.MinValue, 0);
             }
         }
     }
