@@ -58,14 +58,14 @@ namespace TickState
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void UpdateTick(HTTPClient.Tick tick)
         {
-            DateTime NewOldDateTime = HyperServer.GetLocalDate(tick.Timestamp);
+            DateTime newBoundary = HyperServer.GetLocalDate(tick.Timestamp);
 
-            NewOldDateTime = NewOldDateTime.AddSeconds(59);
-            NewOldDateTime = NewOldDateTime.AddSeconds(-NewOldDateTime.Second);
+            newBoundary = newBoundary.AddSeconds(59);
+            newBoundary = newBoundary.AddSeconds(-newBoundary.Second);
 
             // The boundary is computed from the previous tick before lastTick is replaced, so a
             // change of minute restarts the stale timer.
-            if (this.CurrentBoundary() != NewOldDateTime)
+            if (this.CurrentBoundary() != newBoundary)
             {
                 boundaryChangedTicks = System.Environment.TickCount;
             }

@@ -40,7 +40,7 @@ namespace TickTracking
 
             lastRecordedTime = timestamp;
 
-            Vellanex.Lib.Delivery.HTTP.Client.HTTPClient.Tick tick = (new Vellanex.Lib.Delivery.HTTP.Client.HTTPClient.Tick());
+            HTTPClient.Tick tick = new HTTPClient.Tick();
             tick.Stock = symbol;
             // Convert.ToUInt32 throws OverflowException for negative values or values above
             // uint.MaxValue.
@@ -50,43 +50,43 @@ namespace TickTracking
 
             // Each call replaces the symbol's tracker with a fresh one, so earlier state for that
             // symbol is discarded.
-            TickTracker S = new TickTracker();
-            S.UpdateTick(tick);
+            TickTracker tracker = new TickTracker();
+            tracker.UpdateTick(tick);
 
             if (trackers.ContainsKey(symbol))
             {
-                trackers[symbol] = S;
+                trackers[symbol] = tracker;
             }
             else
             {
-                trackers.Add(symbol, S);
+                trackers.Add(symbol, tracker);
             }
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static void ResetSymbol(string symbol)
         {
-            TickTracker S = FindTracker(symbol);
+            TickTracker tracker = FindTracker(symbol);
 
-            if (S != null)
+            if (tracker != null)
             {
-                S.ResetBoundary();
+                tracker.ResetBoundary();
             }
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static TickCheck CheckTick(HTTPClient.Tick tick)
         {
-            TickTracker checkStock = FindTracker(tick.Stock);
+            TickTracker tracker = FindTracker(tick.Stock);
 
-            if (checkStock == null)
+            if (tracker == null)
             {
-                TickTracker s = new TickTracker();
+                TickTracker newTracker = new TickTracker();
 
-                s.UpdateTick(tick);
+                newTracker.UpdateTick(tick);
 
                 // The first tick of an unknown symbol is always accepted and starts its tracker.
-                trackers.Add(tick.Stock, s);
+                trackers.Add(tick.Stock, newTracker);
 
                 return TickCheck.Put;
             }
@@ -95,9 +95,9 @@ namespace TickTracking
                 // A repeated or lower order number is discarded only when it falls on the same
                 // local day as the last tick; on a new day the numbering may restart, so it is
                 // kept.
-                if (tick.OrderNumber <= checkStock.LastTick().OrderNumber)
+                if (tick.OrderNumber <= tracker.LastTick().OrderNumber)
                 {
-                    DateTime oldServerDateTime = HyperServer.GetLocalDate(checkStock.LastTick().Timestamp);
+                    DateTime oldServerDateTime = HyperServer.GetLocalDate(tracker.LastTick().Timestamp);
 
                     if (oldServerDateTime.Date == HyperServer.GetLocalDate(tick.Timestamp).Date)
                     {
@@ -105,9 +105,9 @@ namespace TickTracking
                     }
                 }
 
-                checkStock.UpdateTick(tick);
+                tracker.UpdateTick(tick);
 
-                if (checkStock.IsStale())
+                if (tracker.IsStale())
                 {
                     // Accepted, but flagged because the minute boundary has not moved for over
                     // 64935 ms.
