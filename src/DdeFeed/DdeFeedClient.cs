@@ -92,11 +92,11 @@ namespace DdeFeed
             // Otherwise the feeder starts with an empty list.
             if (JaPossuiConfiguracao && (symbolStore != null))
             {
-                Vellanex.EvleLin.WSDataSet.SimbolosRow[] simbolos = symbolStore.johlqUmRmv();
-                Simbolos = new string[simbolos.Length];
-                for (int i = 0; i < simbolos.Length; i++)
+                Vellanex.EvleLin.WSDataSet.SimbolosRow[] rows = symbolStore.johlqUmRmv();
+                Simbolos = new string[rows.Length];
+                for (int i = 0; i < rows.Length; i++)
                 {
-                    Simbolos[i] = simbolos[i].Ativo;
+                    Simbolos[i] = rows[i].Ativo;
                 }
             }
             else
@@ -112,24 +112,24 @@ namespace DdeFeed
             feeder.OnSimboloProibido += new DDEStatusConnection(Feeder_OnSimboloProibido);
             feeder.Listen(Sincronizador);
         }
-        private void Feeder_OnSimboloProibido(string e)
+        private void Feeder_OnSimboloProibido(string simbolo)
         {
-            StatusManager.Instance.RegisterLine(Grupo.Warning, Modulo.DDEManager, "Símbolo fornecido pelo Vellanex. Remova-o da lista de DDE (" + e + ")");
+            StatusManager.Instance.RegisterLine(Grupo.Warning, Modulo.DDEManager, "Símbolo fornecido pelo Vellanex. Remova-o da lista de DDE (" + simbolo + ")");
         }
-        private void Feeder_OnStatusChange(string e)
+        private void Feeder_OnStatusChange(string status)
         {
-            StatusManager.Instance.RegisterLine(Grupo.Warning, Modulo.DDEManager, e);
+            StatusManager.Instance.RegisterLine(Grupo.Warning, Modulo.DDEManager, status);
         }
-        private void Feeder_OnConnectionError(DDEUri OL, DDEField item, Exception e, ref bool Handled)
+        private void Feeder_OnConnectionError(DDEUri uri, DDEField item, Exception e, ref bool Handled)
         {
-            StatusManager.Instance.RegisterLine(Grupo.Warning, Modulo.DDEManager, "Não foi possível conectar ao DDE (Serviço = " + OL.Service + " , Tópico = " + OL.Topic + " , Item = " + OL.Item + ")");
+            StatusManager.Instance.RegisterLine(Grupo.Warning, Modulo.DDEManager, "Não foi possível conectar ao DDE (Serviço = " + uri.Service + " , Tópico = " + uri.Topic + " , Item = " + uri.Item + ")");
             // The error is only logged. Handled is left false so the feeder applies its own
             // handling.
             Handled = false;
         }
-        private void Feeder_OnDisconnected(DDEUri I, EventArgs r)
+        private void Feeder_OnDisconnected(DDEUri uri, EventArgs args)
         {
-            StatusManager.Instance.RegisterLine(Grupo.Error, Modulo.DDEManager, "DDE Desconectado (Serviço = " + I.Service + " , Tópico = " + I.Topic + " , Item = " + I.Item + ")");
+            StatusManager.Instance.RegisterLine(Grupo.Error, Modulo.DDEManager, "DDE Desconectado (Serviço = " + uri.Service + " , Tópico = " + uri.Topic + " , Item = " + uri.Item + ")");
         }
         private void Feeder_OnQuote(string Item, double Valor, DateTime Carimbo, long NumLances)
         {
