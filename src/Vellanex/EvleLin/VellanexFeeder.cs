@@ -46,80 +46,80 @@ namespace Vellanex.EvleLin
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public void SafeEnqueueinSymbolsTicks(HTTPClient.Tick Tick)
+        public void SafeEnqueueinSymbolsTicks(HTTPClient.Tick tick)
         {
-            UpdateSyncDateTime(Tick);
+            UpdateSyncDateTime(tick);
 
             // Ticks for stocks with no queue entry are dropped. Only PauseFeed, ForceStartTick or
             // ResumeFeed create an entry.
             // The map's SyncRoot guards the map and every per-stock queue, as in DrainSymbolQueues.
             lock (((ICollection)symbolQueues).SyncRoot)
             {
-                if (symbolQueues.ContainsKey(Tick.Stock))
+                if (symbolQueues.ContainsKey(tick.Stock))
                 {
-                    symbolQueues[Tick.Stock].Enqueue(Tick);
+                    symbolQueues[tick.Stock].Enqueue(tick);
                 }
             }
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void UpdateSyncDateTime(HTTPClient.Tick a)
+        private void UpdateSyncDateTime(HTTPClient.Tick tick)
         {
             // Only Clock ticks move SyncDateTime. Other tick types leave it unchanged.
-            if (a.Type == HTTPClient.TickType.Clock)
+            if (tick.Type == HTTPClient.TickType.Clock)
             {
                 lock (syncLock)
                 {
-                    SyncDateTime = a.Timestamp;
+                    SyncDateTime = tick.Timestamp;
                 }
             }
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void SafeEnqueue(HTTPClient.Tick a)
+        private void SafeEnqueue(HTTPClient.Tick tick)
         {
             lock (((ICollection)tickQueue).SyncRoot)
             {
-                tickQueue.Enqueue(a);
+                tickQueue.Enqueue(tick);
             }
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
         public HTTPClient.Tick SafeDequeue()
         {
-            HTTPClient.Tick Dequed = null;
+            HTTPClient.Tick dequeued = null;
             lock (((ICollection)tickQueue).SyncRoot)
             {
                 // Queue.Dequeue throws on an empty queue, so callers should check SafeCount first.
-                Dequed = tickQueue.Dequeue();
+                dequeued = tickQueue.Dequeue();
 
-                if (Dequed != null && Dequed.Type != HTTPClient.TickType.Heartbeat)
+                if (dequeued != null && dequeued.Type != HTTPClient.TickType.Heartbeat)
                 {
                     // A "J" status asks for adjustment history once per stock for the life of the
                     // process. adjustedStocks is static and is never cleared, so a second "J" for
                     // the same stock raises nothing.
-                    if (Dequed.Status == "J")
+                    if (dequeued.Status == "J")
                     {
-                        if (!adjustedStocks.Contains(Dequed.Stock))
+                        if (!adjustedStocks.Contains(dequeued.Stock))
                         {
-                            adjustedStocks.Add(Dequed.Stock);
+                            adjustedStocks.Add(dequeued.Stock);
 
                             HistoryNeededDelegate adjustHandler = historyNeededHandler;
                             if (adjustHandler != null)
                             {
-                                adjustHandler(Dequed.Stock, HistoryNeededEvent.Adjust);
+                                adjustHandler(dequeued.Stock, HistoryNeededEvent.Adjust);
                             }
                         }
                     }
-                    else if (Dequed.Status == "*")
+                    else if (dequeued.Status == "*")
                     {
-                        Log.StatusManager.Instance.RegisterLine(Grupo.Warning, Modulo.TickManager, "Prev Tick = " + Dequed.PreviousOrderNumber.ToString());
+                        Log.StatusManager.Instance.RegisterLine(Grupo.Warning, Modulo.TickManager, "Prev Tick = " + dequeued.PreviousOrderNumber.ToString());
                         HistoryNeededDelegate lostTickHandler = historyNeededHandler;
                         if (lostTickHandler != null)
                         {
-                            lostTickHandler(Dequed.Stock, HistoryNeededEvent.LostTick);
+                            lostTickHandler(dequeued.Stock, HistoryNeededEvent.LostTick);
                         }
                     }
                 }
             }
-            return Dequed;
+            return dequeued;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -403,20 +403,20 @@ namespace Vellanex.EvleLin
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public void ResumeFeed(string Stock, long LastTick)
+        public void ResumeFeed(string Stock, long lastOrderNumber)
         {
             lock (((ICollection)symbolQueues).SyncRoot)
             {
                 if (symbolQueues.ContainsKey(Stock))
                 {
                     symbolQueues[Stock].IsActive = true;
-                    // The caller sets where the sequence resumes, so ticks at or below LastTick are
+                    // The caller sets where the sequence resumes, so ticks at or below lastOrderNumber are
                     // discarded and gap checks continue from there.
-                    symbolQueues[Stock].LastOrderNumber = LastTick;
+                    symbolQueues[Stock].LastOrderNumber = lastOrderNumber;
                 }
                 else
                 {
-                    // A newly added entry keeps the StockTickQueue defaults, and LastTick is not
+                    // A newly added entry keeps the StockTickQueue defaults, and lastOrderNumber is not
                     // applied to it.
                     symbolQueues.Add(Stock, new VA0gkFNoo20mURgj4h.StockTickQueue());
                 }
@@ -440,13 +440,13 @@ namespace Vellanex.EvleLin
         {
             // Handlers are attached before the realtime client starts, so no early tick or status
             // change is missed.
-            HTTPClient.OnTick += clientTickHandler = (HTTPClient.Tick a) => { SafeEnqueueinSymbolsTicks(a); };
-            HTTPClient.OnStatusChange += clientStatusHandler = (HTTPClient.RealtimeConnectionStatus a ,System.Net.HttpStatusCode b, string c) =>
+            HTTPClient.OnTick += clientTickHandler = (HTTPClient.Tick tick) => { SafeEnqueueinSymbolsTicks(tick); };
+            HTTPClient.OnStatusChange += clientStatusHandler = (HTTPClient.RealtimeConnectionStatus status, System.Net.HttpStatusCode statusCode, string message) =>
             {
                 HTTPClient.RealtimeStatusChangeDelegate handler = statusChangeHandler;
                 if (handler != null)
                 {
-                    handler(a, b, c);
+                    handler(status, statusCode, message);
                 }
             };
             HTTPClient.StartRealtime();
