@@ -178,25 +178,25 @@ namespace Vellanex.EvleLin
                             return "";
 
                         // Book fields are a prefix plus a one-digit level. For example, "OCP3"
-                        // gives n = 3 and f = "OCP". If the last character is not a digit, Convert
-                        // throws and the catch returns "".
-                        int n = Convert.ToInt32(field.ToUpper().Substring(field.Length - 1, 1));
-                        string f = field.ToUpper().Substring(0, field.Length - 1);
-                        Vellanex.Lib.Delivery.HTTP.Client.HTTPClient.MinibookItem item = FindItem(m, n);
+                        // gives level = 3 and prefix = "OCP". If the last character is not a digit,
+                        // Convert throws and the catch returns "".
+                        int level = Convert.ToInt32(field.ToUpper().Substring(field.Length - 1, 1));
+                        string prefix = field.ToUpper().Substring(0, field.Length - 1);
+                        Vellanex.Lib.Delivery.HTTP.Client.HTTPClient.MinibookItem item = FindItem(m, level);
 
                         if (item != null)
                         {
-                            if (f == "OCP")
+                            if (prefix == "OCP")
                                 return item.BestBidPrice.ToString(Thread.CurrentThread.CurrentCulture);
-                            if (f == "OVD")
+                            if (prefix == "OVD")
                                 return item.BestAskPrice.ToString(Thread.CurrentThread.CurrentCulture);
-                            if (f == "QOC")
+                            if (prefix == "QOC")
                                 return item.TotalQuantityBids.ToString(Thread.CurrentThread.CurrentCulture);
-                            if (f == "QOV")
+                            if (prefix == "QOV")
                                 return item.TotalQuantityAsks.ToString(Thread.CurrentThread.CurrentCulture);
-                            if (f == "NOC")
+                            if (prefix == "NOC")
                                 return item.NumberOfBids.ToString(Thread.CurrentThread.CurrentCulture);
-                            if (f == "NOV")
+                            if (prefix == "NOV")
                                 return item.NumberOfAsks.ToString(Thread.CurrentThread.CurrentCulture);
                         }
                     }
@@ -268,16 +268,16 @@ namespace Vellanex.EvleLin
                     {
                         // First data for this symbol. A tick-only first call stores a null
                         // minibook, and a minibook-only first call stores a null tick.
-                        SymbolEntry c = new SymbolEntry();
+                        SymbolEntry entry = new SymbolEntry();
 
-                        c.n4caArlld2 = t;
+                        entry.n4caArlld2 = t;
 
                         if (m != null)
                             MergeMinibook(null, m);
 
-                        c.TI2aHnDVQJ = m;
+                        entry.TI2aHnDVQJ = m;
 
-                        Connections.Add(ativo, c);
+                        Connections.Add(ativo, entry);
                     }
 
                     // With no previous tick, a blank tick stands in for it. Every field that
@@ -346,39 +346,39 @@ namespace Vellanex.EvleLin
                                 // the level is advised.
                                 Vellanex.Lib.Delivery.HTTP.Client.HTTPClient.MinibookItem item = FindItem(mFrom, m.Items[i].order);                                
 
-                                string im = m.Items[i].order.ToString();
+                                string level = m.Items[i].order.ToString();
 
                                 if (item == null || m.Items[i].BestAskPrice != item.BestAskPrice)
                                 {
                                     // Both the quoted and the unquoted item name are advised, so a
                                     // link made with either spelling is refreshed.
-                                    DDEServer().Advise(ativo, "'" + "OVD" + im + "'");
-                                    DDEServer().Advise(ativo, "OVD" + im);
+                                    DDEServer().Advise(ativo, "'" + "OVD" + level + "'");
+                                    DDEServer().Advise(ativo, "OVD" + level);
                                 }
                                 if (item == null || m.Items[i].BestBidPrice != item.BestBidPrice)
                                 {
-                                    DDEServer().Advise(ativo, "'" + "OCP" + im + "'");
-                                    DDEServer().Advise(ativo, "OCP" + im);
+                                    DDEServer().Advise(ativo, "'" + "OCP" + level + "'");
+                                    DDEServer().Advise(ativo, "OCP" + level);
                                 }
                                 if (item == null || m.Items[i].NumberOfAsks != item.NumberOfAsks)
                                 {
-                                    DDEServer().Advise(ativo, "'" + "NOV" + im + "'");
-                                    DDEServer().Advise(ativo, "NOV" + im);
+                                    DDEServer().Advise(ativo, "'" + "NOV" + level + "'");
+                                    DDEServer().Advise(ativo, "NOV" + level);
                                 }
                                 if (item == null || m.Items[i].NumberOfBids != item.NumberOfBids)
                                 {
-                                    DDEServer().Advise(ativo, "'" + "NOC" + im + "'");
-                                    DDEServer().Advise(ativo, "NOC" + im);
+                                    DDEServer().Advise(ativo, "'" + "NOC" + level + "'");
+                                    DDEServer().Advise(ativo, "NOC" + level);
                                 }
                                 if (item == null || m.Items[i].TotalQuantityAsks != item.TotalQuantityAsks)
                                 {
-                                    DDEServer().Advise(ativo, "'" + "QOV" + im + "'");
-                                    DDEServer().Advise(ativo, "QOV" + im);
+                                    DDEServer().Advise(ativo, "'" + "QOV" + level + "'");
+                                    DDEServer().Advise(ativo, "QOV" + level);
                                 }
                                 if (item == null || m.Items[i].TotalQuantityBids != item.TotalQuantityBids)
                                 {
-                                    DDEServer().Advise(ativo, "'" + "QOC" + im + "'");
-                                    DDEServer().Advise(ativo, "QOC" + im);
+                                    DDEServer().Advise(ativo, "'" + "QOC" + level + "'");
+                                    DDEServer().Advise(ativo, "QOC" + level);
                                 }
                             }
                             catch (Exception)
@@ -398,11 +398,11 @@ namespace Vellanex.EvleLin
         /// <summary>
         /// Linear search by the item's order field. Returns null when no level has that number.
         /// </summary>
-        private Lib.Delivery.HTTP.Client.HTTPClient.MinibookItem FindItem(Lib.Delivery.HTTP.Client.HTTPClient.Minibook m, int o)
+        private Lib.Delivery.HTTP.Client.HTTPClient.MinibookItem FindItem(Lib.Delivery.HTTP.Client.HTTPClient.Minibook m, int order)
         {
             for (int i = 0; i < m.Items.Count; i++)
             {
-                if (m.Items[i].order == o)
+                if (m.Items[i].order == order)
                     return m.Items[i];
             }
             return null;
