@@ -40,10 +40,9 @@ namespace Vellanex.EvleLin.DDE.Server
             }
         }
 
-        private Byte[] GetData(String Top, String item)
+        private Byte[] GetData(String topico, String item)
         {
-            String Retorno = "";
-            Retorno = DoOnRequestData(Top, item);
+            String Retorno = DoOnRequestData(topico, item);
             if (Retorno != "")
             {
                 // Only a non-empty reply gets the trailing NUL, so an empty handler result becomes
@@ -66,9 +65,9 @@ namespace Vellanex.EvleLin.DDE.Server
 
         protected override bool OnBeforeConnect(string topic)
         {
-            Boolean ac = true;
-            DoOnTopicConnect(topic, ref ac);
-            return ac;
+            Boolean accept = true;
+            DoOnTopicConnect(topic, ref accept);
+            return accept;
         }
 
         protected override byte[] OnAdvise(string topic, string item, int format)
