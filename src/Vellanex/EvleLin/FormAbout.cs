@@ -17,7 +17,7 @@ namespace Vellanex.EvleLin
         /// Holds the window only while the modal dialog is open; null means none is showing.
         /// </summary>
         public static FormAbout frm;
-        private int _idy;
+        private int _infoIndex;
         private IContainer _components;
         private PictureBox pictureBox2;
         private Label VersionLabel;
@@ -74,12 +74,12 @@ namespace Vellanex.EvleLin
         private void VersionLabel_Click(object sender, EventArgs e)
         {
             // Cycles 0, 1, 2, 0 on each click: version, last login, then server address.
-            _idy++;
-            if (_idy > 2) _idy = 0;
+            _infoIndex++;
+            if (_infoIndex > 2) _infoIndex = 0;
 
-            if (_idy == 0) VersionLabel.Text = "Versão: " + Application.ProductVersion;
-            else if (_idy == 1) VersionLabel.Text = HTTPClient.lastLogin;
-            else if (_idy == 2) VersionLabel.Text = HTTPClient.URL;
+            if (_infoIndex == 0) VersionLabel.Text = "Versão: " + Application.ProductVersion;
+            else if (_infoIndex == 1) VersionLabel.Text = HTTPClient.lastLogin;
+            else if (_infoIndex == 2) VersionLabel.Text = HTTPClient.URL;
         }
 
         /// <summary>

@@ -43,10 +43,10 @@ namespace Vellanex.EvleLin
                 instancia = new FormInstabilidade();
                 // Only the Fechar button sets OK; ControlBox is false, so there is no title-bar
                 // close button to return another result.
-                bool flag = instancia.ShowDialog() == DialogResult.OK;
+                bool fechado = instancia.ShowDialog() == DialogResult.OK;
                 instancia.Dispose();
                 instancia = null;
-                return flag;
+                return fechado;
             }
             return false;
         }

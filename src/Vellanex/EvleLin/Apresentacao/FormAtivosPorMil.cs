@@ -44,7 +44,7 @@ namespace Vellanex.EvleLin.Apresentacao
             var frmAtivosPorMil = new FormAtivosPorMil();
             // Copies the shared symbol table into this form's own dataset; the binding source's
             // "PorMil=1" filter, sorted by Ativo, then shows only the flagged symbols.
-            frmAtivosPorMil.WsDataSet.Simbolos.Merge((DataTable)SymbolCatalog.SymbolStore.Simbolos);
+            frmAtivosPorMil.WsDataSet.Simbolos.Merge(SymbolCatalog.SymbolStore.Simbolos);
             frmAtivosPorMil.Show();
         }
 

@@ -41,14 +41,12 @@ namespace Vellanex.EvleLin.Apresentacao
 
             if (type == 0)
             {
-                formAtualizacaoPendente.labelMensagem1.Text = "Existe uma nova versão disponivel!\r\nDeseja atualizar agora?";
+                formAtualizacaoPendente.labelMensagem1.Text = MensagemNovaVersao + "\r\n" + MensagemConfirmacao;
             }
             else
             {
-                // Mandatory text is written inline rather than taken from the constants, so
-                // editing a constant alone changes nothing shown.
-                formAtualizacaoPendente.labelMensagem1.Text = "Para continuar utilizando o EvleLin, é necessario que você\r\natualize sua versão. ";
-                formAtualizacaoPendente.labelMensagem2.Text = "Deseja atualizar agora? (Caso responda Não, o EvleLin\r\npoderá não funcionar adequadamente)";
+                formAtualizacaoPendente.labelMensagem1.Text = MensagemAtualizacaoObrigatoria;
+                formAtualizacaoPendente.labelMensagem2.Text = MensagemConfirmacaoObrigatoria;
             }
 
             DialogResult result = formAtualizacaoPendente.ShowDialog();

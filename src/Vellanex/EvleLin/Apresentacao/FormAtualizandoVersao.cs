@@ -33,8 +33,7 @@ namespace Vellanex.EvleLin.Apresentacao
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static void ShowForm()
         {
-            FormAtualizandoVersao formAtualizandoVersao = null;
-            formAtualizandoVersao = new FormAtualizandoVersao();
+            FormAtualizandoVersao formAtualizandoVersao = new FormAtualizandoVersao();
             // Refresh plus DoEvents force the form to paint before the caller continues with
             // blocking work on this thread.
             formAtualizandoVersao.Show();
